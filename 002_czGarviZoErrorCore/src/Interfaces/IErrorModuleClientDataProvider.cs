@@ -1,0 +1,5 @@
+namespace cz.GarviZo.Error.Core.Interfaces {
+    public interface IErrorModuleClientDataProvider {
+        Error.Core.DataBags.ClientAppBag getClientAppData();
+    }
+}

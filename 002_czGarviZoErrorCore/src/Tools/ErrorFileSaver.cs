@@ -1,0 +1,96 @@
+using cz.GarviZo.Error.Core.DataBags;
+using cz.GarviZo.Error.Core.Enums;
+using System;
+using System.Linq;
+using System.Text;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Web;
+using cz.GarviZo.Error.Core.Contexts;
+
+namespace cz.GarviZo.Error.Core.Tools
+{
+    public static class ErrorFileSaver
+    {
+        /// <summary>
+        /// Returns silently when there is no web context, so errors without an HttpContext are
+        /// never written to disk.
+        /// </summary>
+        public static void SaveError(ErrorBag errorBag, eErrorFormat printFormat, string pathFormat)
+        {            
+            StringBuilder sb = new StringBuilder();
+
+            if (errorBag == null || errorBag.Detail == null || errorBag.Detail.Context == null)
+                return;
+
+            IDataContext dc = errorBag.Detail.Context;
+                        
+            // parsing format do full path path
+            string filePath = string.Format(pathFormat, errorBag.ProductType, errorBag.IDClusterNode, errorBag.AppType, errorBag.Detail.IDClusterClientApp, errorBag.Created, Guid.NewGuid());
+            string[] tmp = filePath.Split(new char[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar });
+            string dirPath = Path.GetDirectoryName(filePath);
+            
+            // create directory tree
+            if (tmp[0] == "~")
+            {
+                if (!string.IsNullOrEmpty(HttpRuntime.AppDomainAppVirtualPath))
+                {                    
+                    dirPath = Directory.CreateDirectory(VirtualPathUtility.ToAbsolute(Path.GetDirectoryName(filePath))).FullName;
+                }
+                else
+                {
+                    // This drops the "~" and the file name, so "~/logs/a.txt" becomes "logs".
+                    dirPath = string.Join(Path.DirectorySeparatorChar.ToString(), tmp.Skip(1).Take(tmp.Count() - 2).ToArray());
+                    Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, dirPath));
+                }
+            }
+            else
+            {
+                Directory.CreateDirectory(dirPath);
+            }
+
+
+            // Up to ten suffixes _0 to _9 are tried; if all of them exist, the report is silently
+            // not written.
+            var temp = Path.Combine(dirPath, Path.GetFileNameWithoutExtension(filePath));
+            for (int i = 0; i < 10; i++)
+            {
+                var finalPath = temp + "_" + i + Path.GetExtension(filePath);
+                if (printFormat == eErrorFormat.Binary)
+                    finalPath += ".errorbinary";
+
+                if (!File.Exists(finalPath))
+                { 
+                    switch (printFormat)
+                    {
+                        case eErrorFormat.Binary:
+                            {
+                                using (FileStream fs = File.Open(finalPath, FileMode.Create))
+                                {
+                                    BinaryFormatter binaryFmt = new BinaryFormatter();
+                                    binaryFmt.Serialize(fs, errorBag);
+                                }
+                                break;
+                            }
+                        case eErrorFormat.PlainText:
+                            {
+                                // sb is shared across loop iterations, but it is only filled once
+                                // because the loop breaks right after writing.
+                                ExceptionFormatter.FormatExceptionText(sb, errorBag);
+                                ExceptionFormatter.FormatContext(sb, dc.GetDataContextUI(), ExceptionFormatter.FormatSectionText);
+
+                                File.WriteAllText(finalPath, sb.ToString());
+                                break;
+                            }
+
+                        default:
+                            {
+                                throw new NotImplementedException("Error format: " + printFormat.ToString());
+                            }
+                    }
+                    break;
+                }
+            }            
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace cz.GarviZo.Error.Core.Tools {
+	public enum eResendErrorStatus {
+		Starting = 1,
+		Sending = 2,
+		Processed = 3,
+		Error = 4,
+		Finished = 5
+	}
+}

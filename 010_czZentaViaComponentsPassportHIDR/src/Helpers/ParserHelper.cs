@@ -1,0 +1,38 @@
+using System;
+using System.Globalization;
+using System.Linq;
+
+namespace cz.ZentaVia.Components.PassportHIDReader.Helpers
+{
+    public static class ParserHelper
+	{
+        /// <summary>
+        /// Expects exactly six ASCII digits; anything else throws ApplicationException. Null input
+        /// is not checked before reading Length.
+        /// </summary>
+        public static DateTime ParseBirthDateyyMMdd(string data)
+        {
+
+            if ((data.Length != 6) || !(data.All(c => c >= '0' && c <= '9')))
+            {
+                throw new ApplicationException("Invalid string for BirthDate (yyMMdd) parsing: " + data);
+            };
+
+            var year = int.Parse(data.Substring(0, 2));
+            var currentYear = DateTime.Now.Year;
+            // Two-digit years at or above this year's last two digits go to 1900s: in 2025,
+            // "250101" becomes 1925, "241231" becomes 2024.
+            if (year >= currentYear % 100)
+            {
+                data = "19" + data;
+            }
+            else
+            {
+                data = "20" + data;
+            }
+
+            // Impossible month or day values still throw FormatException here.
+            return DateTime.ParseExact(data, "yyyyMMdd", CultureInfo.InvariantCulture);
+        }
+	}
+}

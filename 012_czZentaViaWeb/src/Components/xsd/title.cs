@@ -1,0 +1,28 @@
+using System;
+using System.Xml.Serialization;
+using System.Xml.Schema;
+using cz.ZentaVia.Core.Xml;
+
+#pragma warning disable 1591
+
+namespace cz.ZentaVia.Web.Components.xsd
+{
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.42")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="cz.test.test")]
+    public enum title {
+        
+        /// <remarks/>
+        none,
+        
+        /// <remarks/>
+        horizontal,
+        
+        /// <remarks/>
+        vertical,
+        
+        /// <remarks/>
+        both,
+    }
+}

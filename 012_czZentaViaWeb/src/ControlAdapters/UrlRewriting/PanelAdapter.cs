@@ -1,0 +1,19 @@
+using System;
+using System.Web.UI;
+using System.Web.UI.Adapters;
+using System.Web.UI.WebControls;
+
+namespace cz.ZentaVia.Web.ControlAdapters.UrlRewriting {
+
+    /// <summary>
+    /// UrlRewritring Panel Control adapter.
+    /// </summary>
+    public class PanelAdapter : ControlAdapter {
+
+        protected override void OnPreRender(EventArgs e) {
+            base.OnPreRender(e);
+            Panel control = (Panel)Control;
+            control.BackImageUrl = AdapterUtils.UpdateUrl(control, control.BackImageUrl);
+        }
+    }
+}

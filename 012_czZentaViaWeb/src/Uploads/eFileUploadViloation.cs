@@ -1,0 +1,13 @@
+namespace cz.ZentaVia.Web.Uploads
+{
+  public enum eFileUploadViloation
+  {
+    /// <summary>
+    /// Numbering starts at 1, so zero is not a named violation.
+    /// </summary>
+    FileMissing = 1,
+    FileSize = 2,
+    FileType = 3,
+    FileName = 4
+  };
+}

@@ -1,0 +1,14 @@
+using Newtonsoft.Json;
+
+namespace cz.GarviZo.Payments.Terminals
+{
+  /// <summary>
+  /// None writes data as-is, JSON uses Newtonsoft, Custom requires a caller-supplied function.
+  /// </summary>
+  public enum eDataSerialization
+  {
+   None,
+   JSON,
+   Custom
+  }
+}

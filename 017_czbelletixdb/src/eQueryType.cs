@@ -1,0 +1,16 @@
+namespace cz.belletix.db
+{
+    public enum eQueryType : byte
+    {
+        exeQuery = 1,
+        getResult = 2,
+        getDataTable = 3,
+        getFirstRow = 4,
+        getDataset = 5,
+        StoredProcedure = 6,
+        /// <summary>
+        /// _count sits one past the highest kind, usable as an array size when counting per kind.
+        /// </summary>
+        _count = 7
+    }
+}
