@@ -1,6 +1,5 @@
 using System;
 using System.Data.SqlClient;
-using cz.belletix.db.data;
 
 namespace cz.belletix.db {
     public class LibDBException : Exception {

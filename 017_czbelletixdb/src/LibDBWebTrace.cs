@@ -235,7 +235,7 @@ namespace cz.belletix.db
             // request.
             Result |= result;
 
-            if (QueryTracking == eQueryTracking.Disabled) return;
+            if (QueryTracking == eQueryTracking.Off) return;
 
             // update stats
             UpdateQueryStats(query);

@@ -2,6 +2,7 @@ namespace cz.belletix.db
 {
     public enum eQueryType : byte
     {
+        None = 0,
         exeQuery = 1,
         getResult = 2,
         getDataTable = 3,
