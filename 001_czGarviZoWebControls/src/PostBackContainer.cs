@@ -1,7 +1,6 @@
 using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using cz.@is.database;
 using cz.belletix.util;
 
 

@@ -1,7 +1,6 @@
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using cz.belletix.util;
-using cz.@is.database;
 using System.Web.UI.Design.WebControls;
 
 namespace cz.GarviZo.WebControls
