@@ -195,7 +195,7 @@ namespace cz.belletix.util.TaxStructureProviders
 
             //  return default value
 
-            return new TaxChargeBag[] { new TaxChargeBag() { Charge = vatcharge, Name = "Undefined TAX", ColName = "UNDEFINE_TAX", IsTax = true } };
+            return new TaxChargeBag[] { new TaxChargeBag() { Charge = vatcharge, Name = "Undefined TAX", ColName = "CUSTOMTAX", IsTax = true } };
         }
     }
 
@@ -234,7 +234,7 @@ namespace cz.belletix.util.TaxStructureProviders
             }
             //  return default value
 
-            return new TaxChargeBag[] { new TaxChargeBag() { Charge = vatcharge, Name = "Undefined TAX", ColName = "UNDEFINE_TAX", IsTax = true } };
+            return new TaxChargeBag[] { new TaxChargeBag() { Charge = vatcharge, Name = "Undefined TAX", ColName = "CUSTOMTAX", IsTax = true } };
         }
     }
 
@@ -283,7 +283,7 @@ namespace cz.belletix.util.TaxStructureProviders
 
             //  return default value
 
-            return new TaxChargeBag[] { new TaxChargeBag() { Charge = vatcharge, Name = "Undefined TAX", ColName = "UNDEFINE_TAX", IsTax = true } };
+            return new TaxChargeBag[] { new TaxChargeBag() { Charge = vatcharge, Name = "Undefined TAX", ColName = "CUSTOMTAX", IsTax = true } };
         }
 
 
@@ -337,7 +337,7 @@ namespace cz.belletix.util.TaxStructureProviders
 
             //  return default value
 
-            return new TaxChargeBag[] { new TaxChargeBag() { Charge = vatcharge, Name = "Undefined TAX", ColName = "UNDEFINE_TAX", IsTax = true } };
+            return new TaxChargeBag[] { new TaxChargeBag() { Charge = vatcharge, Name = "Undefined TAX", ColName = "CUSTOMTAX", IsTax = true } };
         }
 
 
@@ -404,7 +404,7 @@ namespace cz.belletix.util.TaxStructureProviders
 
             //  return default value
 
-            return new TaxChargeBag[] { new TaxChargeBag() { Charge = vatcharge, Name = "Undefined TAX", ColName = "UNDEFINE_TAX", IsTax = true } };
+            return new TaxChargeBag[] { new TaxChargeBag() { Charge = vatcharge, Name = "Undefined TAX", ColName = "CUSTOMTAX", IsTax = true } };
         }
 
         /// <summary>
@@ -538,7 +538,7 @@ namespace cz.belletix.util.TaxStructureProviders
 
             //  return default value
 
-            return new TaxChargeBag[] { new TaxChargeBag() { Charge = vatcharge, Name = "Undefined TAX", ColName = "UNDEFINE_TAX", IsTax = true } };
+            return new TaxChargeBag[] { new TaxChargeBag() { Charge = vatcharge, Name = "Undefined TAX", ColName = "CUSTOMTAX", IsTax = true } };
         }
 
         /// <summary>

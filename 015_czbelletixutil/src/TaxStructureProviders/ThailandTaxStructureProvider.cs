@@ -48,7 +48,7 @@ namespace cz.belletix.util.TaxStructureProviders
             // Any other rate goes to one taxable line that carries the whole percentage.
             return new TaxChargeBag[]
             {
-                new TaxChargeBag() {Charge = vatcharge, Name = "Undefined TAX", ColName = "UNDEFINE_TAX", IsTax = true}
+                new TaxChargeBag() {Charge = vatcharge, Name = "Undefined TAX", ColName = "CUSTOMTAX", IsTax = true}
             };
 
 

@@ -222,7 +222,7 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
 
             // Unknown rates come back as one taxed entry carrying the whole percentage, so billing
             // still shows an amount.
-            return new[] { new TaxChargeBag() { Charge = vatcharge, Name = "Undefined TAX", ColName = "UNDEFINE_TAX", IsTax = true } };
+            return new[] { new TaxChargeBag() { Charge = vatcharge, Name = "Undefined TAX", ColName = "CUSTOMTAX", IsTax = true } };
         }
 
         /// <summary>

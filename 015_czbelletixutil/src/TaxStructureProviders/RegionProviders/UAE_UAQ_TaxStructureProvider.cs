@@ -44,7 +44,7 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
                 return _Taxes;
             }
 
-            return new[] { new TaxChargeBag() { Charge = vatcharge, Name = "Undefined TAX", ColName = "UNDEFINE_TAX", IsTax = true } };
+            return new[] { new TaxChargeBag() { Charge = vatcharge, Name = "Undefined TAX", ColName = "CUSTOMTAX", IsTax = true } };
         }
 
         public override TaxValueBag[] getTaxSturctureFromBase(decimal charge, decimal baseValue)

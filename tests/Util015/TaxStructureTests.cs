@@ -1,0 +1,51 @@
+using System.Data;
+using System.Linq;
+using cz.belletix.util.TaxStructureProviders;
+using Xunit;
+
+namespace Backend.Tests.Util015
+{
+    public class TaxStructureTests
+    {
+        [Fact]
+        public void SplitsAPriceIntoTheRegionsNamedCharges()
+        {
+            var provider = TaxStructureProviderFactory.getTaxStructureProvider(eTaxStructureRegions.Africa);
+
+            var split = provider.getTaxSturctureFromPrice(28m, 128m);
+
+            Assert.Equal(new[] { "VAT", "Service charge 10%", "Levy fee" }, split.Select(x => x.Name));
+            Assert.Equal(new[] { 16m, 10m, 2m }, split.Select(x => x.Value));
+            Assert.All(split, x => Assert.Equal(100m, x.Base));
+        }
+
+        [Fact]
+        public void ARateThatCannotBeSplitBecomesOneCustomTax()
+        {
+            var africa = TaxStructureProviderFactory.getTaxStructureProvider(eTaxStructureRegions.Africa);
+
+            var split = africa.getTaxSturctureFromBase(13m, 200m);
+
+            Assert.Equal("CUSTOMTAX", Assert.Single(split).ColName);
+            Assert.Equal(26m, split[0].Value);
+            Assert.Null(TaxStructureProviderFactory.getTaxStructureProvider(eTaxStructureRegions.Default));
+        }
+
+        [Fact]
+        public void AddsTheChargesAsTableColumnsIncludingAnUnknownRate()
+        {
+            var table = new DataTable();
+            table.Columns.Add("PRICE", typeof(decimal));
+            table.Columns.Add("VAT", typeof(decimal));
+            table.Rows.Add(117.7m, 17.7m);
+            table.Rows.Add(130m, 30m);
+            var thailand = TaxStructureProviderFactory.getTaxStructureProvider(eTaxStructureRegions.Thailand);
+
+            var columns = thailand.AddTaxStructureToTable(table, "PRICE", "VAT", "T", false);
+
+            Assert.Contains("T_CUSTOMTAX", columns);
+            Assert.Equal(30m, table.Rows[1]["T_CUSTOMTAX"]);
+            Assert.Equal("Service charge", thailand.getNameFromColName("T_SERVICECHARGE"));
+        }
+    }
+}
