@@ -7,7 +7,7 @@ namespace cz.ZentaVia.Web.WebSockets {
 	/// <summary>
 	/// Every frame built here is a single complete unmasked frame, as sent from server to client.
 	/// </summary>
-	internal static class DataFrameBuilder {
+	internal static partial class DataFrameBuilder {
 		public static DataFrame Close(eWebSocketCloseReason reason) {
 			DataFrame frame = new DataFrame() {
 				FrameType = eDataFrameType.ConnectionClose,
@@ -44,19 +44,6 @@ namespace cz.ZentaVia.Web.WebSockets {
 			return frame;
 		}
 
-
-		/// <summary>
-		/// A null string passed here makes Encoding.UTF8.GetBytes throw.
-		/// </summary>
-		public static DataFrame TextData(String data) {
-			DataFrame frame = new DataFrame() {
-				FrameType = eDataFrameType.Text,
-				IsComplete = true,
-				IsMasked = false,
-				_payload = Encoding.UTF8.GetBytes(data)
-			};
-			return frame;
-		}
 
 		public static DataFrame BinaryData(Byte[] data) {
 			DataFrame frame = new DataFrame() {

@@ -5,7 +5,7 @@ using cz.ZentaVia.Core;
 
 namespace cz.ZentaVia.Web.WebSockets
 {
-    internal static class DataFrameBuilder
+    internal static partial class DataFrameBuilder
     {
         public static DataFrame TextData(string text)
         {
@@ -22,36 +22,5 @@ namespace cz.ZentaVia.Web.WebSockets
                 _payload = Encoding.UTF8.GetBytes(text)
             };
         }
-
-        public static DataFrame BinaryData(byte[] bin)
-        {
-            return new DataFrame()
-            {
-                FrameType = Enums.eDataFrameType.Binary,
-                IsComplete = true,
-                _payload = bin
-            };
-        }
-
-        public static DataFrame Close(Enums.eWebSocketCloseReason reason)
-        {
-            return new DataFrame()
-            {
-                FrameType = Enums.eDataFrameType.ConnectionClose,
-                IsComplete = true,
-                _payload = BitConverter.GetBytes((ushort)(short)reason).Reverse().ToArray()
-            };
-        }
-
-        public static DataFrame Pong()
-        {
-            return new DataFrame()
-            {
-                FrameType = Enums.eDataFrameType.Pong,
-                IsComplete = true
-            };
-        }
-
-
     }
 }

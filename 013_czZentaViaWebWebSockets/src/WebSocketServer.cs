@@ -147,6 +147,8 @@ namespace cz.ZentaVia.Web.WebSockets {
 				throw new InvalidOperationException("Missing SSL certification configuration for secure mode");
 			}
 
+			// Bound here, so a busy port fails in the caller and not on the server thread.
+			_listener.Start();
 			_serverThread.Start();
 		}
 
@@ -191,7 +193,6 @@ namespace cz.ZentaVia.Web.WebSockets {
 
 			// Reset clears a stop signal left set by an earlier Stop.
 			_stopSignal.Reset();
-			_listener.Start();		// start listening to incoming requests
 
 			// if we reached this place, server is probably in running state
 			State = eWebSocketServerState.Started;

@@ -1,0 +1,14 @@
+using System;
+
+namespace cz.GarviZo.Interfaces.Core
+{
+    public class ModuleWarningEventArgs : EventArgs
+    {
+        public WarningContext Context { get; private set; }
+
+        public ModuleWarningEventArgs(WarningContext context)
+        {
+            Context = context;
+        }
+    }
+}
