@@ -10,6 +10,13 @@ namespace cz.ZentaVia.Components.PassportHIDReader
         Visum,
         PaymentCard,
         Other,
-        DrivingLicense
+        DrivingLicense,
+
+        // Names of the Granus scanner answer (004) for the same documents: ID card, passport,
+        // driving licence, anything else.
+        OP = ID,
+        CP = Passport,
+        RP = DrivingLicense,
+        Unknown = Other
     }
 }

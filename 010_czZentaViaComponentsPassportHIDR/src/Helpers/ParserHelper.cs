@@ -20,9 +20,9 @@ namespace cz.ZentaVia.Components.PassportHIDReader.Helpers
 
             var year = int.Parse(data.Substring(0, 2));
             var currentYear = DateTime.Now.Year;
-            // Two-digit years at or above this year's last two digits go to 1900s: in 2025,
-            // "250101" becomes 1925, "241231" becomes 2024.
-            if (year >= currentYear % 100)
+            // Two-digit years above this year's last two digits go to 1900s: in 2025,
+            // "260101" becomes 1926, "250101" becomes 2025.
+            if (year > currentYear % 100)
             {
                 data = "19" + data;
             }

@@ -141,9 +141,8 @@ namespace cz.ZentaVia.Components.PassportHIDReader.Parsers
         {
             _si.BirthDate = ParserHelper.ParseBirthDateyyMMdd(_lines[1].Substring(0, 6));
             _si.Sex = _lines[1].Substring(7, 1);
-            // The two-digit "yy" year follows the culture calendar's two-digit-year cutoff (2029
-            // by default), so expiry years 30 and above become 19xx.
-            _si.Validity = DateTime.ParseExact(_lines[1].Substring(8, 6), "yyMMdd", CultureInfo.InvariantCulture);
+            // Expiry years are read as 20yy.
+            _si.Validity = DateTime.ParseExact("20" + _lines[1].Substring(8, 6), "yyyyMMdd", CultureInfo.InvariantCulture);
             _si.NationalityCode = _lines[1].Substring(15, 3).Trim('<');
         }
 
