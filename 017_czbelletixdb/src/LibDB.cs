@@ -18,11 +18,13 @@ namespace cz.belletix.db
     {
         #region public enums
         /// <summary>
-        /// Only MSSQL exists. CheckDBType and every factory method reject any other value.
+        /// MSSQL uses SqlClient, OleDb the OLE DB provider named in the connection string. CheckDBType
+        /// and every factory method reject any other value.
         /// </summary>
         public enum LibDBDatabaseTypes
         {
-            MSSQL
+            MSSQL,
+            OleDb
         }
         /// <summary>
         /// This state is used only in error messages and resets to NotCreated after a failed commit
@@ -159,6 +161,7 @@ namespace cz.belletix.db
             switch (dbType)
             {
                 case LibDBDatabaseTypes.MSSQL:
+                case LibDBDatabaseTypes.OleDb:
                     break;
                 default:
                     throw new System.NotImplementedException("Database type: " + dbType.ToString());
@@ -247,6 +250,9 @@ namespace cz.belletix.db
                     case LibDBDatabaseTypes.MSSQL:
                         retval = new SqlConnection(this._connectionString);
                         break;
+                    case LibDBDatabaseTypes.OleDb:
+                        retval = new System.Data.OleDb.OleDbConnection(this._connectionString);
+                        break;
                     default:
                         throw new System.NotImplementedException("Database type: " + this._dbType.ToString());
                 }
@@ -272,6 +278,11 @@ namespace cz.belletix.db
                     retval.Connection = (SqlConnection)conn;
                     retval.CommandTimeout = this._timeout;
                     return retval;
+                case LibDBDatabaseTypes.OleDb:
+                    retval = new System.Data.OleDb.OleDbCommand();
+                    retval.Connection = conn;
+                    retval.CommandTimeout = this._timeout;
+                    return retval;
                 default:
                     throw new System.NotImplementedException("Neznamy typ databaze: " + this._dbType.ToString());
             }
@@ -285,6 +296,9 @@ namespace cz.belletix.db
             {
                 case LibDBDatabaseTypes.MSSQL:
                     retval = new SqlCommand(sql, (SqlConnection)conn);
+                    break;
+                case LibDBDatabaseTypes.OleDb:
+                    retval = new System.Data.OleDb.OleDbCommand(sql, (System.Data.OleDb.OleDbConnection)conn);
                     break;
                 default:
                     throw new System.NotImplementedException("Neznamy typ databaze: " + this._dbType.ToString());
@@ -300,6 +314,8 @@ namespace cz.belletix.db
             {
                 case LibDBDatabaseTypes.MSSQL:
                     return new SqlDataAdapter((SqlCommand)command);
+                case LibDBDatabaseTypes.OleDb:
+                    return new System.Data.OleDb.OleDbDataAdapter((System.Data.OleDb.OleDbCommand)command);
                 default:
                     throw new System.NotImplementedException("Neznamy typ databaze: " + this._dbType.ToString());
             }
