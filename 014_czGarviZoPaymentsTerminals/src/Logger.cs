@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Configuration;
 using System.Text;
+using System.Xml.Serialization;
 using Newtonsoft.Json;
 
 namespace cz.GarviZo.Payments.Terminals
@@ -79,6 +80,14 @@ namespace cz.GarviZo.Payments.Terminals
       if (customSerializer == null)
        throw new ArgumentNullException("customSerializer");
       return customSerializer(data);
+     case eDataSerialization.InXml:
+      if (data == null)
+       return "null";
+      using (var writer = new StringWriter())
+      {
+       new XmlSerializer(data.GetType()).Serialize(writer, data);
+       return writer.ToString().Replace(Environment.NewLine, "");
+      }
      default:
       throw new NotImplementedException("Data serialization: " + dataSerialization);
     }

@@ -18,7 +18,11 @@ namespace cz.GarviZo.Payments.Terminals
     IncompatibleVersion = 7,
     /// <summary>Not actually an error, but a request from the terminal to process the transaction manually</summary>
     ManualResponseRequired = 8,
-    TransactionError = 9
+    TransactionError = 9,
+    TransactionFailed = 10,
+    GenericFailure = 11,
+    TCP_Error = 12,
+    TransactionProcessingError = 13
    }
   }
 }
