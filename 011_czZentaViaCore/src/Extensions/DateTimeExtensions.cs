@@ -7,10 +7,8 @@ namespace cz.ZentaVia.Core.Extensions
         public static int ComputeAge(this DateTime d, DateTime referenceDate)
         {
             var age = referenceDate.Year - d.Year;
-            // Comparing day of year tells whether the birthday has passed yet. In leap years,
-            // dates from March onward sit one day later, so around late February the result can be
-            // off by one.
-            return d.DayOfYear > referenceDate.DayOfYear ? age - 1 : age;
+            // Comparing month and day tells whether the birthday has passed yet.
+            return (d.Month > referenceDate.Month || (d.Month == referenceDate.Month && d.Day > referenceDate.Day)) ? age - 1 : age;
         }
 
         public static int ToUnixTimestamp(this DateTime dt)
