@@ -28,7 +28,8 @@ namespace Backend.Tests.Core011
         [Fact]
         public void RsaSha256SignatureDescriptionSignsAndVerifies()
         {
-            var description = new RSAPKCS1SHA256SignatureDescription();
+            CryptoConfig.AddAlgorithm(typeof(RSAPKCS1SHA256SignatureDescription), "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256");
+            var description = (SignatureDescription)CryptoConfig.CreateFromName("http://www.w3.org/2001/04/xmldsig-more#rsa-sha256");
             using (var rsa = new RSACryptoServiceProvider(1024))
             {
                 var hash = description.CreateDigest().ComputeHash(new byte[] { 1, 2, 3 });
