@@ -59,12 +59,12 @@ namespace cz.GarviZo.HTTPModules
         {
             if (section == null) return this;
 
-            this.SmtpServer = section["smtp"].Value;
-            this.UserName = section["username"].Value;
-            this.Password = section["password"].Value;
-            this.SendTo = section["sendto"].Value;
-            this.SendFrom = section["sender"].Value;
-            this.DefaultSubject = section["defaultsubject"].Value;
+            this.SmtpServer = section.Attributes["smtp"].Value;
+            this.UserName = section.Attributes["username"].Value;
+            this.Password = section.Attributes["password"].Value;
+            this.SendTo = section.Attributes["sendto"].Value;
+            this.SendFrom = section.Attributes["sender"].Value;
+            this.DefaultSubject = section.Attributes["defaultsubject"].Value;
             return this;
         }
     }
