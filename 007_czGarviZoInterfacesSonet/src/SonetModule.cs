@@ -216,7 +216,7 @@ namespace cz.GarviZo.Interfaces.Sonet
         }
 
         /// <summary>
-        /// Format pattern filled with a date by LogBase, one file per day, for example
+        /// Format pattern filled with the date in NewLog, one file per day, for example
         /// SonetModule-20240115.log.htm.
         /// </summary>
         protected string getLogFilePattern() { return "SonetModule-{0:yyyyMMdd}.log.htm"; }
@@ -245,7 +245,7 @@ namespace cz.GarviZo.Interfaces.Sonet
                     System.IO.Directory.CreateDirectory(_logPath);
                 }
 
-                filename = _logPath + getLogFilePattern();
+                filename = _logPath + string.Format(getLogFilePattern(), DateTime.Now);
                 return new LogBase(filename, _loggingLevel);
             }
             catch (Exception ex)
@@ -381,8 +381,8 @@ namespace cz.GarviZo.Interfaces.Sonet
             if (_demo)
             {
                 log.Write(LogPriority.INFORMATION, "Demo mode active");
-                State = eModuleState.Working;
                 _requestNumber++;
+                State = eModuleState.Working;
                 return new TerminalPaymentResponse() { Success = true, VS = "123456789" };
             }
 
@@ -408,11 +408,11 @@ namespace cz.GarviZo.Interfaces.Sonet
                 VS = null
             };
             var resp = terminal.Payment(pr);
+            // Only successful payments add to the count, before the state update shows it.
+            if (resp.IsSuccess) _requestNumber++;
             State = eModuleState.Working;
             if (resp.IsSuccess)
             {
-                // Only successful payments add to the count.
-                _requestNumber++;
                 return new TerminalPaymentResponse()
                 {
                     Success = true,
@@ -427,11 +427,11 @@ namespace cz.GarviZo.Interfaces.Sonet
             // listed here get the generic UnspecifiedError text.
             switch (resp.Error.Error)
             {
-                case eTerminalError.ClientConnectionTimeout:
+                case eTerminalError.ConnectionTimeout:
                     res = getText("ConnectionTimeout");
                     break;
 
-                case eTerminalError.ClientConnectionError:
+                case eTerminalError.ConnectionError:
                     res = getText("ConnectionError");
                     break;
 
@@ -459,7 +459,7 @@ namespace cz.GarviZo.Interfaces.Sonet
                     res = getText("IncompatibleVersion");
                     break;
 
-                case eTerminalError.RequestedManualResponse:
+                case eTerminalError.ManualResponseRequired:
                     res = getText("ManualResponseRequired");
                     break;
 
