@@ -44,6 +44,7 @@ namespace cz.ZentaVia.Web
     /// </summary>
     public enum eAlertPosition
     {
+        Unspecified = 0,
         /// <summary>
         /// The tens digit is the vertical row (1 top, 2 center, 3 bottom) and the units digit the
         /// horizontal place (1 start, 2 middle, 3 end). For example, 31 is bottom_start.

@@ -100,7 +100,7 @@ namespace cz.ZentaVia.Web.AspNet
         /// <summary>
         /// Client form validation queue
         /// </summary>
-        ActionQueue _notificationQueue = new ActionQueue();
+        UIAlertNotifyContainer _notificationQueue = new UIAlertNotifyContainer();
 
         /// <summary>
         /// Client form validation flag
@@ -156,7 +156,7 @@ namespace cz.ZentaVia.Web.AspNet
         /// <summary>
         /// Gets the action queue for notifications and alerts
         /// </summary>
-        public ActionQueue NotificationQueue
+        public UIAlertNotifyContainer NotificationQueue
         {
             get { return this._notificationQueue; }
         }

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using System.Web;
 using System.Web.UI;
-using cz.ZentaVia.Core.FileSystem;
 
 namespace cz.ZentaVia.Web.AspNet
 {

@@ -8,6 +8,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using cz.belletix.util;
 using cz.GarviZo.WebControls;
+using TextBox = cz.GarviZo.WebControls.TextBox;
 using cz.ZentaVia.Core;
 using cz.ZentaVia.Web.Javascript;
 

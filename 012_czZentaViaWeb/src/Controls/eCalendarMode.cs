@@ -2,7 +2,6 @@ using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using cz.ZentaVia.Core;
-using cz.ZentaVia.Core.CultureUtils;
 
 namespace cz.ZentaVia.Web.Controls
 {

@@ -3,9 +3,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI;
 using System.Web;
 using System.Globalization;
-using cz.ZentaVia.Core.Cache;
 using cz.ZentaVia.Core;
-using cz.ZentaVia.Core.CultureUtils;
 
 namespace cz.ZentaVia.Web.Controls
 {

@@ -16,6 +16,10 @@ namespace cz.ZentaVia.Web.Controls
         /// <summary>
         /// Event raised on header click
         /// </summary>
-        HeaderClick = 1
+        HeaderClick = 1,
+        /// <summary>
+        /// Event raised on header icon click
+        /// </summary>
+        PicClick = 2
     }
 }

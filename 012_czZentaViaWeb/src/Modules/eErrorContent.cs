@@ -5,6 +5,7 @@ namespace cz.ZentaVia.Web.Modules
   [Flags]
   public enum eErrorContent : byte
   {
+    None = 0,
     Request = 1,
     Exception = 2,
     ExceptionInner = 4,

@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using System.Xml.Schema;
-using cz.ZentaVia.Core.Xml;
 
 #pragma warning disable 1591
 
