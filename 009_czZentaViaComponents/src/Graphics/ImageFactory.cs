@@ -145,7 +145,7 @@ namespace cz.ZentaVia.Components.Graphics
             }
         }
 
-        [ConfigurationProperty("offset", IsRequired = false)]
+        [ConfigurationProperty("offset", IsRequired = false, DefaultValue = "0, 0")]
         public Point Offset
         {
             get

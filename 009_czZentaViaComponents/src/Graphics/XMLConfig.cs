@@ -141,12 +141,13 @@ namespace cz.ZentaVia.Components.Graphics
         {
             if (string.IsNullOrEmpty(path))
                 return path;
-            // A backslash is added only when the path ends in neither slash, so "img/" stays as it
-            // is and "img" becomes "img\". Null or empty comes back unchanged.
+            // The system's directory separator is added only when the path ends in neither slash,
+            // so "img/" stays as it is and "img" becomes "img\" on Windows, "img/" elsewhere. Null
+            // or empty comes back unchanged.
             char lastChar = path[path.Length - 1];
             if ((lastChar != '\\') && (lastChar != '/'))
             {
-                path += "\\";
+                path += System.IO.Path.DirectorySeparatorChar;
             }
             return path;
         }
