@@ -89,6 +89,10 @@ namespace cz.GarviZo.Error.Core
                     detail.Context = WebContext.FromHttpContext(context);
                     detail.RequestIP = WebRequestClientIPProvider.GetIPUInt32(context);
                 }
+                else
+                {
+                    detail.Context = new WinConsoleContext { ContextType = Enums.eContextType.WinConsole, AppDomain = AppDomain.CurrentDomain.FriendlyName };
+                }
 
                 if (clientData == null)
                 {

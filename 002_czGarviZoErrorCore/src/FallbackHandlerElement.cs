@@ -17,6 +17,15 @@ namespace cz.GarviZo.Error.Core
         }
 
         /// <summary>
+        /// Handlers are tried by ascending priority.
+        /// </summary>
+        [ConfigurationProperty("priority", IsRequired = false, DefaultValue = (uint)0)]
+        public uint Priority
+        {
+            get { return (uint)base["priority"]; }
+        }
+
+        /// <summary>
         /// Unless configured otherwise, the fallback handles soft, hard and internal errors,
         /// combined as flags.
         /// </summary>

@@ -29,8 +29,7 @@ namespace cz.GarviZo.Error.Core
         {            
             try
             {   
-                // PathRoot is not passed to the saver; only PathFormat determines the location.
-                ErrorFileSaver.SaveError(errorBag, PrintFormat, PathFormat);
+                ErrorFileSaver.SaveError(errorBag, PrintFormat, System.IO.Path.Combine(PathRoot ?? string.Empty, PathFormat));
                 
                 return eSaveResponse.Success;
             }

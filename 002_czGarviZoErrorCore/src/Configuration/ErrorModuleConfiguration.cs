@@ -112,6 +112,7 @@ namespace cz.GarviZo.Error.Core.Configuration
                 ProductType = moduleConfig.ProductType,
                 MailOnly = moduleConfig.MailOnly
             };
+            moduleConfig.Mail.ApplyToMailSenderTool();
 
             switch (moduleConfig.IDClusterNodeMode)
             {

@@ -13,8 +13,7 @@ namespace cz.GarviZo.Error.Core.Tools
     public static class ErrorFileSaver
     {
         /// <summary>
-        /// Returns silently when there is no web context, so errors without an HttpContext are
-        /// never written to disk.
+        /// Returns silently when the report has no context.
         /// </summary>
         public static void SaveError(ErrorBag errorBag, eErrorFormat printFormat, string pathFormat)
         {            

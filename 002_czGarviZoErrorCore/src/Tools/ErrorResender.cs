@@ -25,7 +25,8 @@ namespace cz.GarviZo.Error.Core.Tools
             counter = new Dictionary<eSaveResponse, int>() {
                 {eSaveResponse.Success, 0},
                 {eSaveResponse.SoftError, 0},
-                {eSaveResponse.HardError, 0}
+                {eSaveResponse.HardError, 0},
+                {eSaveResponse.InternalError, 0}
             };
             index = 0;
             totalCount = 0;
@@ -42,7 +43,7 @@ namespace cz.GarviZo.Error.Core.Tools
                         continue;
                     }
 
-                    if (fsHandler.PrintFormat != ePrintFormat.Binary)
+                    if (fsHandler.PrintFormat != eErrorFormat.Binary)
                     {
                         continue;
                     }

@@ -27,10 +27,15 @@ namespace cz.GarviZo.Error.Core.Tools
         public static int SmtpTimeout { get; set; }
         public static bool EnableSsl { get; set; }
         
-        public static void Send(string body, bool isHtml = true, string replyTo = null, ClientAppBag clientData=null)
+        public static void Send(string body, bool isHtml = true, string replyTo = null, ClientAppBag clientDataBag=null, bool withAttachments = false)
         {
-            using (var mailMessage = BuildMessage(MailSender, MailSubject, MailRecipient, body, isHtml, replyTo, clientData))
+            using (var mailMessage = BuildMessage(MailSender, MailSubject, MailRecipient, body, isHtml, replyTo, clientDataBag))
             {
+                if (withAttachments)
+                {
+                    // The report also goes as a file, kept whole whatever the mail client shows of the body.
+                    mailMessage.Attachments.Add(Attachment.CreateAttachmentFromString(body, isHtml ? "error.html" : "error.txt"));
+                }
                 Send(mailMessage);
             }
         }

@@ -1,5 +1,6 @@
 namespace cz.GarviZo.Error.Core.Tools {
 	public enum eResendErrorStatus {
+		Started = 0,
 		Starting = 1,
 		Sending = 2,
 		Processed = 3,
