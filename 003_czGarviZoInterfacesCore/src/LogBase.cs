@@ -10,6 +10,7 @@ namespace cz.GarviZo.Interfaces.Core
     /// </summary>
     public class LogBase : ILogger
     {
+        private static readonly string[] _levelNames = { "None", "Critical", "Error", "Warning", "Info", "Debug" };
         private readonly object _sync = new object();
         private StreamWriter _writer;
         private int _loggingLevel;
@@ -36,7 +37,7 @@ namespace cz.GarviZo.Interfaces.Core
         {
             if ((int)priority > _loggingLevel) return;
 
-            string level = priority.ToString();
+            string level = _levelNames[(int)priority];
             WriteLine(string.Format("<div class=\"{0}\">{1:yyyy-MM-dd HH:mm:ss.fff} [{0}] {2}</div>",
                 level, DateTime.Now, WebUtility.HtmlEncode(message)));
         }

@@ -257,12 +257,14 @@ namespace cz.GarviZo.Interfaces
 
         private void ProcessModuleError(object sender, ModuleErrorEventArgs e)
         {
-            _log.Write(LogPriority.Error, "Error occured in module: {0}", e.Context.Module.ModuleName);
-            // On a non-UI thread the error is only logged and no window is shown.
+            // An error raised on another thread, e.g. while serving a request, is shown through the
+            // UI thread.
             if (_mainWnd.InvokeRequired)
             {
+                _mainWnd.BeginInvoke(new EventHandler<ModuleErrorEventArgs>(ProcessModuleError), sender, e);
                 return;
             }
+            _log.Write(LogPriority.Error, "Error occured in module: {0}", e.Context.Module.ModuleName);
             Error err = Error.Show(_mainWnd, e.Context, res, cul);
             // Tracked so ApplicationClosing can close it; it leaves the list when it closes.
             _childWnds.Add(err);
