@@ -128,6 +128,34 @@ namespace Backend.Tests.ErrorCore
         }
 
         [Fact]
+        public void MailFallbackFailing_EndsInTheEventLog()
+        {
+            var eventLogFolder = Path.Combine(ReportRoot, "eventlog");
+            var previous = Environment.GetEnvironmentVariable("MONO_EVENTLOG_TYPE");
+            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + eventLogFolder);
+            try
+            {
+                using (var collector = new ErrorCollectorServer(FreePort()))
+                {
+                    collector.Start();
+                    MailSenderTool.SmtpServer = "127.0.0.1";
+                    MailSenderTool.SmtpPort = FreePort();
+                    Configure(new RestConnector { Url = collector.Url, Token = "no-valid-license" },
+                        new EmailFallback { Priority = 1, ProcessingResponse = eSaveResponse.HardError, MailSender = "errors@example.test", MailRecipient = "admin@example.test", MailSubject = "Error" },
+                        new EventLogFallback { Priority = 2, ProcessingResponse = eSaveResponse.InternalError });
+
+                    ErrorModule2.ProcessException(new TimeoutException("no answer"));
+
+                    Assert.Contains("Message: no answer", File.ReadAllText(Directory.GetFiles(eventLogFolder, "*.log", SearchOption.AllDirectories).Single()));
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", previous);
+            }
+        }
+
+        [Fact]
         public void ProcessException_WithoutClientData_MailsTheFailureWithAttachment()
         {
             using (var smtp = new SmtpServer())
