@@ -331,11 +331,11 @@ namespace cz.GarviZo.Payments.TerminalSonet
 		{
 			byte[] arr = new byte[21];
 			TRANSACTIONINFO ti = rsp.FinancialRsp.Transaction;
-			// Copies the whole 21-byte field, so any padding or terminator ends up in the text.
+			// Copies the whole 21-byte field; the text ends at its terminator.
 			Marshal.Copy((IntPtr)ti.ResponseText, arr, 0, 21);
 
 			// Uses the system ANSI code page, unlike the other fields, which use UTF-8 or ASCII.
-			return Encoding.Default.GetString(arr);
+			return Encoding.Default.GetString(arr).TrimEnd('\0');
 		}
 
 		unsafe string getCardNumberFromResponse(CARDSERVICERESPONSE2 rsp)
@@ -370,7 +370,7 @@ namespace cz.GarviZo.Payments.TerminalSonet
 			TRANSACTIONINFO ti = rsp.FinancialRsp.Transaction;
 			Marshal.Copy((IntPtr)ti.AuthorizationCode, arr, 0, AuthCodeArrSize);
 
-			return Encoding.UTF8.GetString(arr);
+			return Encoding.UTF8.GetString(arr).TrimEnd('\0');
 		}
 
 		unsafe string getVariableSymbolFromResponse(CARDSERVICERESPONSE2 rsp)
@@ -380,7 +380,7 @@ namespace cz.GarviZo.Payments.TerminalSonet
 			TRANSACTIONINFO ti = rsp.FinancialRsp.Transaction;
 			Marshal.Copy((IntPtr)ti.VariableSymbol, arr, 0, variableSymbolArrSize);
 
-			return Encoding.ASCII.GetString(arr);
+			return Encoding.ASCII.GetString(arr).TrimEnd('\0');
 		}
 	}
 

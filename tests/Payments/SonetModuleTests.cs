@@ -49,9 +49,8 @@ namespace Backend.Tests
                     // TerminalSonet:VSSource is VariableSymbol in the tests' App.config: the terminal's 10-digit symbol
                     Assert.True(first.Success);
                     Assert.True(second.Success);
-                    string firstVS = first.VS.TrimEnd('\0'), secondVS = second.VS.TrimEnd('\0');
-                    Assert.Matches("^[0-9]{10}$", firstVS);
-                    Assert.Equal(long.Parse(firstVS) + 1, long.Parse(secondVS));
+                    Assert.Matches("^[0-9]{10}$", first.VS);
+                    Assert.Equal(long.Parse(first.VS) + 1, long.Parse(second.VS));
                     Assert.False(declined.Success);
                     Assert.Equal("Payment failed", declined.ErrorType);
                     Assert.Equal("2", module.View.CountValue);
