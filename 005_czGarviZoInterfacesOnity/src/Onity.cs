@@ -390,7 +390,7 @@ namespace cz.GarviZo.Interfaces.Onity
         }
         /// <summary>
         /// Frame layout is STX SEP (chunk SEP)* ETX LRC. Non-ASCII characters in any chunk become
-        /// '?' under ASCII encoding.
+        /// '?' under ASCII encoding; a missing (null) chunk is an empty field.
         /// </summary>
         private byte[] BuildMessage(string[] dataChunks)
         {
@@ -405,7 +405,7 @@ namespace cz.GarviZo.Interfaces.Onity
 
             foreach (var chunk in dataChunks)
             {
-                message.AddRange(Encoding.ASCII.GetBytes(chunk));
+                message.AddRange(Encoding.ASCII.GetBytes(chunk ?? String.Empty));
                 message.Add(SEP);
             }
 

@@ -106,9 +106,10 @@ namespace cz.GarviZo.Interfaces.Salto
 			if (!string.IsNullOrEmpty(req.TelephoneNumber))
 			{
 				// A number that starts with a symbol character such as '+' is rejected and only
-				// logged. In that case _telephoneNumber keeps its previous value.
+				// logged, and goes to the encoder as it came. In that case _telephoneNumber keeps its
+				// previous value. An accepted number goes with the configured Prefix.
 				if(!char.IsSymbol(req.TelephoneNumber[0]))
-					_telephoneNumber = _settings.Prefix + req.TelephoneNumber;
+					req.TelephoneNumber = _telephoneNumber = _settings.Prefix + req.TelephoneNumber;
 				else
 					_log.Write(LogPriority.DEBUG, "Error: Incorrect phone number format in request");
 			}
@@ -119,7 +120,7 @@ namespace cz.GarviZo.Interfaces.Salto
 			_log.Write(LogPriority.VERBOSE, "Generated Request Data: {0}", requestString);
 			// In demo mode nothing is sent, and success is always reported.
 			if (!_settings.Demo)
-                return Salto.getResponse(requestString, req.Operation, _settings.HostAddress, _settings.Port, _log);
+                return Salto.getResponse(requestString, requestString.Split('|')[1], _settings.HostAddress, _settings.Port, _log);
 			else
                 return new LockResponse() { Success = true };
 		}
