@@ -32,8 +32,8 @@ namespace cz.GarviZo.HTTPModules
 
             System.Web.Mail.MailMessage mail = belletix.util.eMail.GetHeader(config.SendTo,subject,config.SendFrom);
             // The body is the whole exception text, including the stack trace and inner
-            // exceptions.
-            mail.Body = ex.ToString();
+            // exceptions, with the CRLF line ends SMTP needs (a bare LF on Unix).
+            mail.Body = ex.ToString().Replace(Environment.NewLine, "\r\n");
             belletix.util.eMail.Send(mail, config.SmtpServer, config.UserName, config.Password);
         }
 
@@ -176,9 +176,11 @@ namespace cz.GarviZo.HTTPModules
 
                 string targetUrl = _config.getUrl(appPath);
                 if (string.IsNullOrEmpty(targetUrl)) return;
-                // The false argument keeps the client file path, so relative links in the page
-                // still resolve against the requested address.
-                context.RewritePath(targetUrl, false);
+                // The target is app-relative like the matched path (also when a rule writes it
+                // without "~/", and when nothing matched). The false argument keeps the
+                // client file path, so relative links in the page still resolve against the
+                // requested address.
+                context.RewritePath(targetUrl.StartsWith("~") ? targetUrl : "~/" + targetUrl, false);
             }
             catch (Exception ex) {
                 // Any failure, including a bad pattern or a missing attribute, surfaces as an
