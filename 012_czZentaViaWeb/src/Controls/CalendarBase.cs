@@ -231,7 +231,7 @@ namespace cz.ZentaVia.Web.Controls {
             // instead.
             sb.AppendLine("if(selectedDates == null || selectedDates.length <= 0) return;");
             sb.AppendLine("if(JSON.stringify(i.valuesOnOpen) === JSON.stringify(selectedDates)) return;");
-            sb.AppendLine($" {postBackJS}();");
+            sb.AppendLine($" {postBackJS};");
             sb.AppendLine("}");
             return sb.ToString();
         }

@@ -87,7 +87,7 @@ namespace cz.ZentaVia.Web.Controls {
             // picked.
             sb.AppendLine("\tif (selectedDates[0].getTime() > today || selectedDates[1].getTime() > today) { alert('Date cannot go to future'); return; }");
 
-            sb.AppendLine($" {postBackJS}();");
+            sb.AppendLine($" {postBackJS};");
             sb.AppendLine("}");
             return sb.ToString();
         }
