@@ -1,4 +1,5 @@
 using System.Net.Mail;
+using System.Text;
 
 namespace cz.ZentaVia.Web.Components
 {
@@ -19,6 +20,9 @@ namespace cz.ZentaVia.Web.Components
                 message.To.Add(recipients.Replace(';', ','));
                 message.Subject = subject;
                 message.Body = body;
+                // UTF-8 bodies go out base64 encoded, in lines short enough for SMTP (a report is
+                // one long line).
+                message.BodyEncoding = Encoding.UTF8;
                 message.IsBodyHtml = isHtml;
                 if (!string.IsNullOrEmpty(replyTo))
                     message.ReplyToList.Add(replyTo);

@@ -8,7 +8,7 @@ namespace cz.ZentaVia.Web.ControlAdapters.UrlRewriting {
     /// <summary>
     /// UrlRewritring Image Control adapter.
     /// </summary>
-    public class ImageAdapter : ControlAdapter {
+    public class ImageAdapter : System.Web.UI.WebControls.Adapters.WebControlAdapter {
 
         protected override void OnPreRender(EventArgs e) {
             base.OnPreRender(e);
