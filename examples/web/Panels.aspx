@@ -3,7 +3,7 @@
      and 012 (CollapsePanel, InfoPanel). A tab click posts back and switches the view; the panels keep
      their collapsed state across postbacks, which the info panel reports. --%>
 <script runat="server">
-    protected void Page_Load(object sender, EventArgs e)
+    protected void Page_PreRender(object sender, EventArgs e)
     {
         if (!IsPostBack) return;
         infState.Show(cz.ZentaVia.Web.Controls.InfoPanel.eStyle.GreenInfo,

@@ -376,10 +376,13 @@ namespace cz.ZentaVia.Web.AspNet
             {
                 // leaveOpen is true so the MemoryStream can still be read after the gzip stream is
                 // disposed. Disposing it writes the gzip footer before ToArray is called.
+                // The formatter writes its text through a writer, as Mono's LosFormatter writes only
+                // to seekable streams.
                 using (GZipStream gz = new GZipStream(ms, CompressionMode.Compress, true))
+                using (StreamWriter writer = new StreamWriter(gz))
                 {
                     var formatter = GetFormatter(MAC);
-                    formatter.Serialize(gz, viewstate);
+                    formatter.Serialize(writer, viewstate);
                 }
 
                 var compressed = ms.ToArray();
@@ -399,11 +402,12 @@ namespace cz.ZentaVia.Web.AspNet
                 return null;
             var ms = new MemoryStream(data);
             using (GZipStream gz = new GZipStream(ms, CompressionMode.Decompress, false))
+            using (StreamReader reader = new StreamReader(gz))
             {
                 var formatter = GetFormatter(MAC);
                 // Decompression is streamed straight into LosFormatter, so corrupt gzip or a MAC
                 // failure surfaces as an exception from here.
-                return formatter.Deserialize(gz);
+                return formatter.Deserialize(reader);
             }
         }
 
