@@ -21,9 +21,10 @@ namespace Backend.Tests.Support
         public string Host { get { return "127.0.0.1"; } }
         public int Port { get; private set; }
 
-        public SmtpServer()
+        /// <param name="port">0 for a free port; 25 for senders that know no other (System.Web.Mail)</param>
+        public SmtpServer(int port = 0)
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
+            var listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
