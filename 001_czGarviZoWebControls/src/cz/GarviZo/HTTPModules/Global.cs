@@ -131,7 +131,7 @@ namespace cz.GarviZo.HTTPModules
                     // An exclude with no children refuses every address its pattern matches.
                     if (node.ChildNodes.Count <= 0) return true;
                     for (int i = 0; i < node.ChildNodes.Count; i++)
-                        if (System.Text.RegularExpressions.Regex.IsMatch(url, node.ChildNodes[i].Value, System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline))
+                        if (System.Text.RegularExpressions.Regex.IsMatch(url, node.ChildNodes[i].InnerText, System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline))
                             return false;
                     return true;
                 }
