@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using Xunit;
 
 namespace Backend.Tests
@@ -29,6 +30,27 @@ namespace Backend.Tests
                 Assert.Equal(0, im.Process.ExitCode);
                 Assert.Contains("Ending application", im.ApplicationLog());
                 Assert.Null(InterfaceManagerProcess.Send(im.OnityPort));
+            }
+        }
+
+        [Fact]
+        public void ContextMenuStopsAndStartsAModule()
+        {
+            using (var im = new InterfaceManagerProcess())
+            {
+                im.Start();
+                Assert.True(im.WaitForWindow("Interface Manager"));
+                Assert.Equal(string.Empty, InterfaceManagerProcess.Send(im.OnityPort));
+
+                // entries: Sonet, Onity, Salto; Onity's: state, start (off while it runs), stop
+                im.UseContextMenu(InterfaceManagerProcess.Down, InterfaceManagerProcess.Down, InterfaceManagerProcess.Right,
+                    InterfaceManagerProcess.Down, InterfaceManagerProcess.Down, InterfaceManagerProcess.Return);
+                Assert.True(SpinWait.SpinUntil(() => InterfaceManagerProcess.Send(im.OnityPort) == null, 10000));
+                Assert.Equal(string.Empty, InterfaceManagerProcess.Send(im.SaltoPort));
+
+                im.UseContextMenu(InterfaceManagerProcess.Down, InterfaceManagerProcess.Down, InterfaceManagerProcess.Right,
+                    InterfaceManagerProcess.Down, InterfaceManagerProcess.Return);
+                Assert.True(SpinWait.SpinUntil(() => InterfaceManagerProcess.Send(im.OnityPort) != null, 10000));
             }
         }
 
