@@ -15,7 +15,7 @@
 </script>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title></title></head>
+<head runat="server"><meta charset="utf-8" /><title></title></head>
 <body>
   <gzm:Form id="frmLocalized" method="post" runat="server">
     <h1><gz:lngLabel ID="greeting" runat="server" /></h1>
