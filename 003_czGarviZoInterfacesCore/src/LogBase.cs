@@ -15,11 +15,8 @@ namespace cz.GarviZo.Interfaces.Core
         private StreamWriter _writer;
         private int _loggingLevel;
 
-        public string FileName { get; private set; }
-
         public LogBase(string fileName, int loggingLevel)
         {
-            FileName = fileName;
             _loggingLevel = loggingLevel;
             bool created = !File.Exists(fileName);
             _writer = new StreamWriter(new FileStream(fileName, FileMode.Append, FileAccess.Write, FileShare.ReadWrite), Encoding.UTF8);

@@ -16,8 +16,6 @@ namespace cz.GarviZo.Interfaces.Core.Forms
         protected Label _countText;
         protected Label _count;
 
-        public IModule Module { get; private set; }
-
         public ModuleContainer()
         {
             _icon = new PictureBox { Location = new Point(4, 4), Size = new Size(48, 48), SizeMode = PictureBoxSizeMode.Zoom };
@@ -32,7 +30,6 @@ namespace cz.GarviZo.Interfaces.Core.Forms
 
         public ModuleContainer(IModule module, Bitmap icon, string countText) : this()
         {
-            Module = module;
             _icon.Image = icon;
             _name.Text = module.ModuleName;
             _countText.Text = countText;
@@ -48,11 +45,6 @@ namespace cz.GarviZo.Interfaces.Core.Forms
             {
                 _count.Text = Convert.ToString(e.Values[0]);
             }
-        }
-
-        public string StateText
-        {
-            get { return _state.Text; }
         }
 
         public string CountValue
