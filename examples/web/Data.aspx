@@ -32,6 +32,9 @@
         lbRefund.Value = -250m;
         lbZero.Value = 0m;
         elNote.Text = "A note that is far too long to show whole in a narrow column of the page";
+        // The dynamic grid keeps no view state: its declared columns come back on each request and
+        // the mask of the checked boxes picks them before the grid's own Load.
+        BindDynamic();
 
         if (IsPostBack) return;
 
@@ -60,7 +63,6 @@
         ddBoard.Items.Add(new ListItem("Half board", ddBoard.DividerValue));
         ddBoard.Items.Add(new ListItem("Dinner", "3"));
 
-        BindDynamic();
     }
 
     void BindDynamic()
@@ -76,7 +78,6 @@
 
     protected void btnShow_Click(object sender, EventArgs e)
     {
-        BindDynamic();
         lbChoice.Text = string.Format("Room: {0} ({1}); board: {2}; keys of the repeater: {3}",
             gddRooms.SelectedItem.Text, gddRooms.SelectedValue, ddBoard.SelectedItem.Text,
             string.Join(", ", krReservations.DataKeys.ToArray()));
@@ -127,7 +128,7 @@
       <asp:ListItem Value="4">Note</asp:ListItem>
       <asp:ListItem Value="8" Selected="True">Price</asp:ListItem>
     </asp:CheckBoxList>
-    <zv:DynamicGridView ID="dgvDynamic" runat="server" AutoGenerateColumns="false" CssClass="grid">
+    <zv:DynamicGridView ID="dgvDynamic" runat="server" AutoGenerateColumns="false" CssClass="grid" EnableViewState="false">
       <Columns>
         <asp:BoundField DataField="ID" HeaderText="#" />
         <zv:DynamicBoundField DataField="Guest" HeaderText="Guest" DynamicColumnBit="1" />
