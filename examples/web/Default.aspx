@@ -15,6 +15,10 @@
       <li><asp:HyperLink ID="lnkRoom" runat="server" NavigateUrl="~/rooms/5" Text="Room 5 (rewritten URL)" /></li>
       <li><asp:HyperLink ID="lnkSecure" runat="server" NavigateUrl="~/secure/account.aspx" Text="Secure page (forwarded to HTTPS)" /></li>
       <li><asp:HyperLink ID="lnkFail" runat="server" NavigateUrl="~/Fail.aspx" Text="A page that fails (error reports)" /></li>
+      <li><a href="Data.aspx">Data controls</a></li>
+      <li><a href="Panels.aspx">Panels and tabs</a></li>
+      <li><a href="Inputs.aspx">Input controls</a> (<a href="Inputs.aspx?mode=view">read-only</a>, <a href="Inputs.aspx?mode=print">print</a>)</li>
+      <li><a href="Infrastructure.aspx?hotel=1">Page infrastructure</a></li>
     </ul>
     <asp:Panel ID="pnlNote" runat="server" BackImageUrl="~/blank.gif">
       <asp:Image ID="imgTheme" runat="server" ImageUrl="#/blank.gif" AlternateText="" />
