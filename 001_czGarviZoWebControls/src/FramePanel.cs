@@ -510,9 +510,10 @@ namespace cz.GarviZo.WebControls
 			// compares case-insensitively.
 			if (Expandable)
 			{
+				// The name uses UniqueID, under which LoadPostData reads it inside naming containers too.
 				writer.WriteLine("<input type=\"hidden\" " +
-				"name=\"{0}_hiddenCollapsed\" id=\"{0}_hiddenCollapsed\" " +
-				"value=\"{1}\" />", this.ClientID, Collapsed);
+				"name=\"{2}_hiddenCollapsed\" id=\"{0}_hiddenCollapsed\" " +
+				"value=\"{1}\" />", this.ClientID, Collapsed, this.UniqueID);
 			}
 
 			switch(FrameType)

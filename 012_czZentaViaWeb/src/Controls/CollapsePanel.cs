@@ -356,7 +356,9 @@ namespace cz.ZentaVia.Web.Controls
         // the collapsed state is posted back in a hidden field, so LoadPostData is called
         public bool LoadPostData(string postDataKey, NameValueCollection postCollection)
         {
-            var postedValue = postCollection[postDataKey + "_hf"];
+            // The field is registered under the client ID (OnPreRender), which differs from the
+            // postback key inside naming containers.
+            var postedValue = postCollection[ClientID + "_hf"];
 
             // A missing or empty field counts as no change, and no event is raised.
             if (string.IsNullOrEmpty(postedValue))
