@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Serves the example web app (this folder) on http://127.0.0.1:8080/ with nginx in front of
 # fastcgi-mono-server4 (Debian packages nginx and mono-fastcgi-server4).
-#   examples/web/serve.sh start   builds 012 (and the parts it uses) into bin/, starts both servers
+#   examples/web/serve.sh start   builds 009 and 012 (and the parts they use) into bin/, starts both servers
 #   examples/web/serve.sh stop    stops them
 # EXAMPLEWEB_PORT (8080) and EXAMPLEWEB_FASTCGI_PORT (9000) change the ports; logs are in
 # EXAMPLEWEB_RUN (/tmp/exampleweb).
@@ -26,9 +26,9 @@ stop() {
 case "${1:-}" in
 start)
     stop
-    dotnet build -nologo -v q "$REPO/012_czZentaViaWeb/cz.ZentaVia.Web.csproj"
+    dotnet build -nologo -v q "$REPO/009_czZentaViaComponents/cz.ZentaVia.Components.csproj"
     mkdir -p "$WEB/bin" "$RUN"
-    cp "$REPO"/012_czZentaViaWeb/bin/Debug/*.dll "$WEB/bin/"
+    cp "$REPO"/012_czZentaViaWeb/bin/Debug/*.dll "$REPO"/009_czZentaViaComponents/bin/Debug/*.dll "$WEB/bin/"
     bash "$WEB/clientlibs.sh"
     sed "s|@RUN@|$RUN|g; s|@WEB@|$WEB|g; s|@PORT@|$PORT|g; s|@FASTCGI_PORT@|$FASTCGI_PORT|g" "$WEB/nginx.conf" > "$RUN/nginx.conf"
     cd "$WEB"
