@@ -86,6 +86,7 @@
 <!DOCTYPE html>
 <html>
 <head runat="server">
+  <meta charset="utf-8" />
   <title>Data controls</title>
   <link rel="stylesheet" href="site.css" />
   <link rel="stylesheet" href="controls.css" />

@@ -64,6 +64,7 @@
 <!DOCTYPE html>
 <html>
 <head runat="server">
+  <meta charset="utf-8" />
   <title>Input controls</title>
   <link rel="stylesheet" href="site.css" />
   <link rel="stylesheet" href="controls.css" />

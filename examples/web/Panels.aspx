@@ -19,6 +19,7 @@
 <!DOCTYPE html>
 <html>
 <head runat="server">
+  <meta charset="utf-8" />
   <title>Panels and tabs</title>
   <link rel="stylesheet" href="site.css" />
   <link rel="stylesheet" href="controls.css" />
