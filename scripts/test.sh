@@ -3,8 +3,8 @@
 set -euo pipefail
 cd "$(dirname "$0")/.."
 export DEBIAN_FRONTEND=noninteractive MONO_IOMAP=all
-PACKAGES="mono-devel xvfb xauth x11-apps imagemagick python3-aiosmtpd openssl gcc nginx mono-fastcgi-server4"
-missing=$(for p in $PACKAGES; do dpkg -s "$p" >/dev/null 2>&1 || echo "$p"; done)
+PACKAGES="mono-devel xvfb xauth libx11-6 libxtst6 python3-aiosmtpd openssl gcc nginx mono-fastcgi-server4"
+missing=$(for p in $PACKAGES; do dpkg -s "$p" >/dev/null 2>&1 || echo "$p"; done; command -v npm >/dev/null || echo "nodejs npm")
 if [ -n "$missing" ]; then
   apt-get update -qq && apt-get install -y -qq $missing >/dev/null
 fi

@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Backend.Tests.Db017
 {
+    [Collection("First")]
     public class LibDBTests
     {
         [Fact]

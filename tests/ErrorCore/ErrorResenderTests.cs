@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Backend.Tests.ErrorCore
 {
-    [Collection("ErrorCore")]
+    [Collection("Last")]
     public class ErrorResenderTests : ErrorCoreTestBase
     {
         FileSystemFallback BinaryFallback()

@@ -13,6 +13,7 @@ namespace Backend.Tests
     /// <summary>
     /// IM4: payments sent over a WebSocket to SonetModule, paid by TerminalProxy through the hcterm stand-in.
     /// </summary>
+    [Collection("First")]
     public class SonetModuleTests
     {
         static TerminalPaymentResponse Pay(ClientWebSocket client, decimal amount)
