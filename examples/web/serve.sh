@@ -28,7 +28,8 @@ start)
     stop
     dotnet build -nologo -v q "$REPO/009_czZentaViaComponents/cz.ZentaVia.Components.csproj"
     mkdir -p "$WEB/bin" "$RUN"
-    cp "$REPO"/012_czZentaViaWeb/bin/Debug/*.dll "$REPO"/009_czZentaViaComponents/bin/Debug/*.dll "$WEB/bin/"
+    cp "$REPO"/012_czZentaViaWeb/bin/Debug/*.dll "$WEB/bin/"
+    cp "$REPO"/009_czZentaViaComponents/bin/Debug/cz.ZentaVia.Components.dll "$WEB/bin/"
     bash "$WEB/clientlibs.sh"
     sed "s|@RUN@|$RUN|g; s|@WEB@|$WEB|g; s|@PORT@|$PORT|g; s|@FASTCGI_PORT@|$FASTCGI_PORT|g" "$WEB/nginx.conf" > "$RUN/nginx.conf"
     cd "$WEB"
