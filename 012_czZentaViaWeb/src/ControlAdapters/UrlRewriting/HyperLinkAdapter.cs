@@ -8,7 +8,7 @@ namespace cz.ZentaVia.Web.ControlAdapters.UrlRewriting {
     /// <summary>
     /// UrlRewritring HyperLink Control adapter.
     /// </summary>
-    public class HyperLinkAdapter : System.Web.UI.WebControls.Adapters.WebControlAdapter {
+    public class HyperLinkAdapter : ControlRenderAdapter {
 
         protected override void OnPreRender(EventArgs e) {
             base.OnPreRender(e);

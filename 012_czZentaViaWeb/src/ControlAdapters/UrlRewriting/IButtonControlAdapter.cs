@@ -8,7 +8,7 @@ namespace cz.ZentaVia.Web.ControlAdapters.UrlRewriting {
     /// <summary>
     /// UrlRewritring IButtonControl Control adapter.
     /// </summary>
-    public class IButtonControlAdapter : System.Web.UI.WebControls.Adapters.WebControlAdapter {
+    public class IButtonControlAdapter : ControlRenderAdapter {
 
         protected override void OnPreRender(EventArgs e) {
             base.OnPreRender(e);

@@ -8,7 +8,7 @@ namespace cz.ZentaVia.Web.ControlAdapters.UrlRewriting {
     /// <summary>
     /// UrlRewritring Image Control adapter.
     /// </summary>
-    public class ImageAdapter : System.Web.UI.WebControls.Adapters.WebControlAdapter {
+    public class ImageAdapter : ControlRenderAdapter {
 
         protected override void OnPreRender(EventArgs e) {
             base.OnPreRender(e);

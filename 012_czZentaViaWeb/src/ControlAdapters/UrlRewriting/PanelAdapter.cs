@@ -8,7 +8,7 @@ namespace cz.ZentaVia.Web.ControlAdapters.UrlRewriting {
     /// <summary>
     /// UrlRewritring Panel Control adapter.
     /// </summary>
-    public class PanelAdapter : System.Web.UI.WebControls.Adapters.WebControlAdapter {
+    public class PanelAdapter : ControlRenderAdapter {
 
         protected override void OnPreRender(EventArgs e) {
             base.OnPreRender(e);
