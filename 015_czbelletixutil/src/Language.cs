@@ -21,6 +21,14 @@ namespace cz.belletix.util
         {
             get { return _fileName; }
         }
+
+        /// <summary>
+        /// The loaded file, null when none is loaded.
+        /// </summary>
+        protected XPathNavigator Navigator
+        {
+            get { return _navigator; }
+        }
         #endregion
 
         #region vars

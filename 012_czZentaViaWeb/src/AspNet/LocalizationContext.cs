@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using System.Xml;
+using System.Xml.XPath;
 using cz.belletix.util;
 
 namespace cz.ZentaVia.Web.AspNet
@@ -36,7 +36,7 @@ namespace cz.ZentaVia.Web.AspNet
         try
         {
           Load(fileName);
-          _sections = ReadSections(fileName);
+          _sections = ReadSections(Navigator);
           return;
         }
         catch (Exception)
@@ -47,26 +47,21 @@ namespace cz.ZentaVia.Web.AspNet
       }
     }
 
-    private static Dictionary<string, Dictionary<string, string>> ReadSections(string fileName)
+    private static Dictionary<string, Dictionary<string, string>> ReadSections(XPathNavigator navigator)
     {
-      XmlDocument doc = new XmlDocument { XmlResolver = null };
-      XmlReaderSettings settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Parse, XmlResolver = null };
-      using (XmlReader reader = XmlReader.Create(fileName, settings))
-        doc.Load(reader);
-
       Dictionary<string, Dictionary<string, string>> sections = new Dictionary<string, Dictionary<string, string>>();
-      foreach (XmlNode sectionNode in doc.SelectNodes("/lng/*"))
+      foreach (XPathNavigator sectionNode in navigator.Select("/lng/*"))
       {
         Dictionary<string, string> texts;
         string section = sectionNode.LocalName.ToLower();
         if (!sections.TryGetValue(section, out texts))
           sections.Add(section, texts = new Dictionary<string, string>());
-        foreach (XmlNode keyNode in sectionNode.SelectNodes("*"))
+        foreach (XPathNavigator keyNode in sectionNode.SelectChildren(XPathNodeType.Element))
         {
           string key = keyNode.LocalName.ToLower();
           // The first text of a key wins and an empty text counts as missing, as in Language.
-          if (keyNode.InnerText.Length > 0 && !texts.ContainsKey(key))
-            texts.Add(key, keyNode.InnerText);
+          if (keyNode.Value.Length > 0 && !texts.ContainsKey(key))
+            texts.Add(key, keyNode.Value);
         }
       }
       return sections;
