@@ -148,14 +148,7 @@ namespace cz.ZentaVia.Components.Graphics
 		/// </summary>
 		public static Size getMaxSizeForImg(int idGroup, eImageType imageType)
 		{
-			foreach (ImageFactoryTypeElement el in TryGetGroup(idGroup).DefinedTypes)
-			{
-				if (el.ImageType == imageType)
-				{
-					return el.MaxSize;
-				}
-			}
-			throw new ImageFactoryTypeNotFoundException(idGroup, imageType);
+			return TryGetGroup(idGroup).TryGetType(imageType).MaxSize;
 		}
 
 		/// <summary>
