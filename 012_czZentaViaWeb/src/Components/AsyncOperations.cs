@@ -11,10 +11,7 @@ namespace cz.ZentaVia.Web.Components
 {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.0.30319.17929")]
     public delegate void SendMailCompletedEventHandler(object sender, SendMailCompletedEventArgs e);
-}
 
-namespace cz.ZentaVia.Web.Components
-{
     public class SendMailCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
     {
         public SendMailCompletedEventArgs(System.Exception exception, bool cancelled, object userState)
