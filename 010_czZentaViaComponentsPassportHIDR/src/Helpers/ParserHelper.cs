@@ -34,5 +34,19 @@ namespace cz.ZentaVia.Components.PassportHIDReader.Helpers
             // Impossible month or day values still throw FormatException here.
             return DateTime.ParseExact(data, "yyyyMMdd", CultureInfo.InvariantCulture);
         }
+
+        /// <summary>
+        /// Reads an expiry date whose format starts with a two-digit year ("yyMMdd", "yyMM") as 20yy;
+        /// "yy" alone would follow the calendar's cutoff (2029) and make years 30 and above 19xx.
+        /// </summary>
+        public static DateTime ParseExpiry(string data, string format)
+        {
+            return DateTime.ParseExact("20" + data, "yy" + format, CultureInfo.InvariantCulture);
+        }
+
+        public static bool TryParseExpiry(string data, string format, out DateTime expiry)
+        {
+            return DateTime.TryParseExact("20" + data, "yy" + format, CultureInfo.InvariantCulture, DateTimeStyles.None, out expiry);
+        }
 	}
 }

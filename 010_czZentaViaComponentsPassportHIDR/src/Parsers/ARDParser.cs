@@ -81,7 +81,7 @@ namespace cz.ZentaVia.Components.PassportHIDReader.Parsers
         {
             _si.BirthDate = ParserHelper.ParseBirthDateyyMMdd(_lines[1].Substring(0, 6));
             _si.Sex = _lines[1].Substring(7, 1);
-            _si.Validity = DateTime.ParseExact("20" + _lines[1].Substring(8, 6), "yyyyMMdd", CultureInfo.InvariantCulture);
+            _si.Validity = ParserHelper.ParseExpiry(_lines[1].Substring(8, 6), "yyMMdd");
             _si.NationalityCode = _lines[1].Substring(15, 3).Trim('<');
             // This layout has no separate issuing state, so the nationality code is copied into
             // it.

@@ -60,7 +60,7 @@ namespace cz.ZentaVia.Components.PassportHIDReader.Parsers
             _si.BirthDate = ParserHelper.ParseBirthDateyyMMdd(_lines[1].Substring(13, 6).Trim('<'));
             _si.Sex = _lines[1].Substring(20, 1).Trim('<');
             // Validity uses ParseExact, so a blank or malformed expiry throws FormatException.
-            _si.Validity = DateTime.ParseExact("20" + _lines[1].Substring(21, 6).Trim('<'), "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
+            _si.Validity = ParserHelper.ParseExpiry(_lines[1].Substring(21, 6).Trim('<'), "yyMMdd");
             _si.OptionalText = _lines[1].Substring(28).Trim('<');
         }
 

@@ -99,7 +99,7 @@ namespace cz.ZentaVia.Components.PassportHIDReader.Parsers
             DateTime validity;
             // An expiry that does not parse leaves Validity as DateTime.MinValue instead of
             // throwing.
-            if (DateTime.TryParseExact("20" + _lines[1].Substring(21, 6).Trim('<'), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out validity))
+            if (ParserHelper.TryParseExpiry(_lines[1].Substring(21, 6).Trim('<'), "yyMMdd", out validity))
                 _si.Validity = validity;
 
             // OptionalText is everything from index 28 to the end of the line, with "<" padding

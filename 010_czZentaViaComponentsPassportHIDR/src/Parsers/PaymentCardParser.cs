@@ -75,7 +75,7 @@ namespace cz.ZentaVia.Components.PassportHIDReader.Parsers
 
             // Only year and month are compared; ParseExact with "yyMM" sets the day to the 1st on
             // both sides.
-            if (System.DateTime.ParseExact("20" + expiraceZ2, "yyyyMM", CultureInfo.InvariantCulture) != _pci.Validity)
+            if (Helpers.ParserHelper.ParseExpiry(expiraceZ2, "yyMM") != _pci.Validity)
             {
                 //Platební kartu nelze akceptovat. Kontaktujte prosím svého nadřízeného.
                 throw new CorruptedDataException();
@@ -100,7 +100,7 @@ namespace cz.ZentaVia.Components.PassportHIDReader.Parsers
             var secondLineSeparator = _lines[0].LastIndexOf('^');
             // Expiry is the four characters after the last "^", read as yyMM; "2712" becomes 1
             // December 2027.
-            _pci.Validity = System.DateTime.ParseExact("20" + _lines[0].Substring(secondLineSeparator + 1, 4), "yyyyMM", CultureInfo.InvariantCulture);
+            _pci.Validity = Helpers.ParserHelper.ParseExpiry(_lines[0].Substring(secondLineSeparator + 1, 4), "yyMM");
         }
 
         public bool Validate()
