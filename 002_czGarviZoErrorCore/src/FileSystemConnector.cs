@@ -29,7 +29,7 @@ namespace cz.GarviZo.Error.Core
         {            
             try
             {   
-                ErrorFileSaver.SaveError(errorBag, PrintFormat, System.IO.Path.Combine(PathRoot ?? string.Empty, PathFormat));
+                ErrorFileSaver.SaveError(errorBag, PrintFormat, PathRoot, PathFormat);
                 
                 return eSaveResponse.Success;
             }

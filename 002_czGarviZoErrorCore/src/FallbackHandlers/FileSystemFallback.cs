@@ -12,7 +12,7 @@ namespace cz.GarviZo.Error.Core.FallbackHandlers {
         public string PathRoot { get; set; }
 
         public void ProcessError(ErrorBag errorBag) {
-            ErrorFileSaver.SaveError(errorBag, PrintFormat, System.IO.Path.Combine(PathRoot ?? string.Empty, PathFormat));
+            ErrorFileSaver.SaveError(errorBag, PrintFormat, PathRoot, PathFormat);
         }
     }
 }

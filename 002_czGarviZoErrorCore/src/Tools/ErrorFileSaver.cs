@@ -15,8 +15,9 @@ namespace cz.GarviZo.Error.Core.Tools
         /// <summary>
         /// Returns silently when the report has no context.
         /// </summary>
-        public static void SaveError(ErrorBag errorBag, eErrorFormat printFormat, string pathFormat)
+        public static void SaveError(ErrorBag errorBag, eErrorFormat printFormat, string pathRoot, string pathFormat)
         {            
+            pathFormat = Path.Combine(pathRoot ?? string.Empty, pathFormat);
             StringBuilder sb = new StringBuilder();
 
             if (errorBag == null || errorBag.Detail == null || errorBag.Detail.Context == null)
