@@ -96,14 +96,12 @@ namespace cz.GarviZo.Error.Core.Configuration
         static IFallbackHandler CreateFallbackHandler(FallbackHandlerElement element)
         {
             IFallbackHandler handler;
-            switch ((eFallbackType)Enum.Parse(typeof(eFallbackType), element.Type, true))
+            switch (element)
             {
-                case eFallbackType.Email:
-                    var email = (EmailFallbackElement)element;
+                case EmailFallbackElement email:
                     handler = new EmailFallback { MailSender = email.MailSender, MailSubject = email.MailSubject, MailRecipient = email.MailRecipient, MailFormat = email.MailFormat };
                     break;
-                case eFallbackType.FileSystem:
-                    var fileSystem = (FileSystemFallbackElement)element;
+                case FileSystemFallbackElement fileSystem:
                     handler = new FileSystemFallback { PrintFormat = fileSystem.PrintFormat, PathFormat = fileSystem.PathFormat, PathRoot = fileSystem.PathRoot };
                     break;
                 default:
