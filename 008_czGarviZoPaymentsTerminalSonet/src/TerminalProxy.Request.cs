@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using System.Text;
 
 using cz.GarviZo.Payments.Terminals;
@@ -56,8 +57,7 @@ namespace cz.GarviZo.Payments.TerminalSonet
 			if(data.Length > fieldSize)
 				throw new ArgumentOutOfRangeException(nameof(data), $"Value of {data.Length} bytes does not fit into {fieldSize} bytes");
 
-			for(int i = 0; i < data.Length; i++)
-				field[i] = data[i];
+			Marshal.Copy(data, 0, (IntPtr)field, data.Length);
 		}
 	}
 }
