@@ -181,12 +181,7 @@ namespace cz.GarviZo.Interfaces
         private IModule[] LoadLockModulesFromConfig()
         {
             List<IModule> lockModules = new List<IModule>();
-            ModuleConfigSection section = (ModuleConfigSection)System.Configuration.ConfigurationManager.GetSection("GarviZo/InterfaceManager");
-
-            if (section == null)
-            {
-                throw new ApplicationException("Unable to initialize settings for modules");
-            }
+            ModuleConfigSection section = ModuleFactory.GetConfigSection();
 
             foreach (LockSystemElement element in section.LockSystems.Modules)
             {

@@ -12,11 +12,7 @@ namespace cz.GarviZo.Interfaces
         public IModule[] getModulesFromConfig()
         {
             List<IModule> modules = new List<IModule>();
-            ModuleConfigSection section = (ModuleConfigSection)System.Configuration.ConfigurationManager.GetSection("GarviZo/InterfaceManager");
-            if (section == null)
-            {
-                throw new ApplicationException("Unable to initialize settings for modules");
-            }
+            ModuleConfigSection section = GetConfigSection();
 
             for (int i = 0; i < section.Modules.Count; i++)
             {
@@ -29,6 +25,19 @@ namespace cz.GarviZo.Interfaces
                 modules.Add(module);
             }
             return modules.ToArray();
+        }
+
+        /// <summary>
+        /// The section GarviZo/InterfaceManager; its absence stops the load with an exception.
+        /// </summary>
+        internal static ModuleConfigSection GetConfigSection()
+        {
+            ModuleConfigSection section = (ModuleConfigSection)System.Configuration.ConfigurationManager.GetSection("GarviZo/InterfaceManager");
+            if (section == null)
+            {
+                throw new ApplicationException("Unable to initialize settings for modules");
+            }
+            return section;
         }
 
         /// <summary>
