@@ -91,8 +91,6 @@ namespace cz.GarviZo.Interfaces.Salto
 		}
 
 
-		string _telephoneNumber = string.Empty;
-
 		public WssConfig GetWssConfig()
 		{
 			WssConfig cfg = null;
@@ -106,10 +104,10 @@ namespace cz.GarviZo.Interfaces.Salto
 			if (!string.IsNullOrEmpty(req.TelephoneNumber))
 			{
 				// A number that starts with a symbol character such as '+' is rejected and only
-				// logged, and goes to the encoder as it came. In that case _telephoneNumber keeps its
-				// previous value. An accepted number goes with the configured Prefix.
+				// logged, and goes to the encoder as it came. An accepted number goes with the
+				// configured Prefix.
 				if(!char.IsSymbol(req.TelephoneNumber[0]))
-					req.TelephoneNumber = _telephoneNumber = _settings.Prefix + req.TelephoneNumber;
+					req.TelephoneNumber = _settings.Prefix + req.TelephoneNumber;
 				else
 					_log.Write(LogPriority.DEBUG, "Error: Incorrect phone number format in request");
 			}
