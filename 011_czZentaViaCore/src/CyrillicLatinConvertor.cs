@@ -48,8 +48,7 @@ namespace cz.ZentaVia.Core
                 int found = -1;
                 foreach (int i in _byLatinLength)
                 {
-                    if (string.Compare(input, pos, _latin[i], 0, _latin[i].Length, StringComparison.OrdinalIgnoreCase) == 0
-                        && pos + _latin[i].Length <= input.Length)
+                    if (string.Compare(input, pos, _latin[i], 0, _latin[i].Length, StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         found = i;
                         break;
