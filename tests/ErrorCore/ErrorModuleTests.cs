@@ -80,7 +80,7 @@ namespace Backend.Tests.ErrorCore
         [Fact]
         public void ProcessException_RestConnectorRefused_FallsBackByPriorityFromAppConfig()
         {
-            using (var collector = new ErrorCollectorServer(FreePort()))
+            using (var collector = new ErrorCollectorServer(Ports.Free()))
             {
                 collector.Start();
                 ErrorModuleConfiguration.FromAppConfig();
@@ -102,7 +102,7 @@ namespace Backend.Tests.ErrorCore
         public void FailingFallback_HandsTheReportToTheNextInternalErrorHandler()
         {
             using (var smtp = new SmtpServer())
-            using (var collector = new ErrorCollectorServer(FreePort()))
+            using (var collector = new ErrorCollectorServer(Ports.Free()))
             {
                 collector.Start();
                 UseMailServer(smtp);
@@ -135,11 +135,11 @@ namespace Backend.Tests.ErrorCore
             Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + eventLogFolder);
             try
             {
-                using (var collector = new ErrorCollectorServer(FreePort()))
+                using (var collector = new ErrorCollectorServer(Ports.Free()))
                 {
                     collector.Start();
                     MailSenderTool.SmtpServer = "127.0.0.1";
-                    MailSenderTool.SmtpPort = FreePort();
+                    MailSenderTool.SmtpPort = Ports.Free();
                     Configure(new RestConnector { Url = collector.Url, Token = "no-valid-license" },
                         new EmailFallback { Priority = 1, ProcessingResponse = eSaveResponse.HardError, MailSender = "errors@example.test", MailRecipient = "admin@example.test", MailSubject = "Error" },
                         new EventLogFallback { Priority = 2, ProcessingResponse = eSaveResponse.InternalError });
@@ -169,15 +169,6 @@ namespace Backend.Tests.ErrorCore
                 Assert.Contains("Missing clientData", mail);
                 Assert.Contains("error.html", mail);
             }
-        }
-
-        internal static int FreePort()
-        {
-            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

@@ -7,6 +7,7 @@ using cz.GarviZo.Error.Core.Enums;
 using cz.GarviZo.Error.Core.FallbackHandlers;
 using cz.GarviZo.Error.Core.Interfaces;
 using cz.GarviZo.Error.Core.Tools;
+using Backend.Tests.Support;
 using ErrorCollector;
 using Xunit;
 
@@ -23,7 +24,7 @@ namespace Backend.Tests.ErrorCore
         [Fact]
         public void ResendAll_SendsSavedReportsWithProgressAndCountsRefusals()
         {
-            using (var collector = new ErrorCollectorServer(ErrorModuleTests.FreePort()))
+            using (var collector = new ErrorCollectorServer(Ports.Free()))
             {
                 collector.Start();
                 Configure(new RestConnector { Url = collector.Url, Token = "no-valid-license" }, BinaryFallback());

@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading;
 using cz.ZentaVia.Web.WebSockets;
 using cz.ZentaVia.Web.WebSockets.Enums;
+using Backend.Tests.Support;
 using Xunit;
 
 namespace Backend.Tests
@@ -22,10 +23,7 @@ namespace Backend.Tests
 
         public WebSocketServerTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            _port = (ushort)((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            _port = (ushort)Ports.Free();
             _server = new WebSocketServer(IPAddress.Loopback, _port, false);
             // echoes text upper-cased and binary reversed
             _server.DataReceived += (sender, e) =>
@@ -63,7 +61,7 @@ namespace Backend.Tests
 
         private string LastResponse;
 
-        private static string ReadHeaders(Stream stream)
+        internal static string ReadHeaders(Stream stream)
         {
             var text = new StringBuilder();
             while (!text.ToString().EndsWith("\r\n\r\n"))
@@ -78,7 +76,7 @@ namespace Backend.Tests
         /// <summary>
         /// Writes a client frame: masked unless told otherwise, first byte as given (FIN, RSV, opcode).
         /// </summary>
-        private static void SendFrame(Stream stream, byte first, byte[] payload, bool masked = true)
+        internal static void SendFrame(Stream stream, byte first, byte[] payload, bool masked = true)
         {
             byte[] mask = { 0x37, 0xFA, 0x21, 0x3D };
             var frame = new MemoryStream();
@@ -107,7 +105,7 @@ namespace Backend.Tests
         /// <summary>
         /// Reads a server frame (never masked): opcode and payload.
         /// </summary>
-        private static Tuple<int, byte[]> ReadFrame(Stream stream)
+        internal static Tuple<int, byte[]> ReadFrame(Stream stream)
         {
             int first = stream.ReadByte();
             int second = stream.ReadByte();

@@ -161,11 +161,6 @@ namespace Backend.Tests
             }
         }
 
-        static void Write(Stream stream, byte[] data)
-        {
-            stream.Write(data, 0, data.Length);
-        }
-
         [Fact]
         public void OnityServesWssWithAPfxCertificate()
         {
@@ -200,25 +195,14 @@ namespace Backend.Tests
                 using (var tls = new SslStream(tcp.GetStream(), false, (sender, certificate, chain, errors) => new X509Certificate2(certificate).Thumbprint == thumbprint))
                 {
                     tls.AuthenticateAsClient("127.0.0.1");
-                    Write(tls, Encoding.ASCII.GetBytes("GET / HTTP/1.1\r\nHost: 127.0.0.1:8383\r\nUpgrade: websocket\r\nConnection: Upgrade\r\nSec-WebSocket-Key: dGhlIHNhbXBsZSBub25jZQ==\r\nSec-WebSocket-Version: 13\r\n\r\n"));
-                    var head = new StringBuilder();
-                    while (!head.ToString().EndsWith("\r\n\r\n"))
-                        head.Append((char)tls.ReadByte());
-                    Assert.StartsWith("HTTP/1.1 101", head.ToString());
+                    byte[] request = Encoding.ASCII.GetBytes("GET / HTTP/1.1\r\nHost: 127.0.0.1:8383\r\nUpgrade: websocket\r\nConnection: Upgrade\r\nSec-WebSocket-Key: dGhlIHNhbXBsZSBub25jZQ==\r\nSec-WebSocket-Version: 13\r\n\r\n");
+                    tls.Write(request, 0, request.Length);
+                    Assert.StartsWith("HTTP/1.1 101", WebSocketServerTests.ReadHeaders(tls));
 
-                    // a masked text frame (zero mask key) with a 16-bit length
-                    byte[] json = Encoding.UTF8.GetBytes(Json("CN", "0301"));
-                    Write(tls, new byte[] { 0x81, 0x80 | 126, (byte)(json.Length >> 8), (byte)json.Length, 0, 0, 0, 0 });
-                    Write(tls, json);
-
-                    Assert.Equal(0x81, tls.ReadByte());
-                    int length = tls.ReadByte() & 0x7f;
-                    if (length == 126)
-                        length = (tls.ReadByte() << 8) | tls.ReadByte();
-                    var answer = new byte[length];
-                    for (int read = 0; read < length; )
-                        read += tls.Read(answer, read, length - read);
-                    Assert.True(JsonConvert.DeserializeObject<LockResponse>(Encoding.UTF8.GetString(answer)).Success);
+                    WebSocketServerTests.SendFrame(tls, 0x81, Encoding.UTF8.GetBytes(Json("CN", "0301")));
+                    var answer = WebSocketServerTests.ReadFrame(tls);
+                    Assert.Equal(1, answer.Item1);
+                    Assert.True(JsonConvert.DeserializeObject<LockResponse>(Encoding.UTF8.GetString(answer.Item2)).Success);
                 }
             }
             finally
