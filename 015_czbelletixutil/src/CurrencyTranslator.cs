@@ -135,16 +135,16 @@ namespace cz.belletix.util
                 }
             }
 
-            // Only when the highest nonzero position is 1 (the tens) does the last digit choose
-            // the singular or the few-form. In every other case, including a group that is a
-            // single digit, the genitive plural from the loop is used.
-            thousands[1, 1, 1] = "tisíc";
-            thousands[1, 2, 1] = "milión";
+            // Only when the group is a single digit (highest nonzero position 0) does that digit
+            // choose the singular or the few-form. In every other case the genitive plural from
+            // the loop is used.
+            thousands[1, 1, 0] = "tisíc";
+            thousands[1, 2, 0] = "milión";
 
             for (int i = 2; i <= 4; i++)
             {
-                thousands[i, 1, 1] = "tisíce";
-                thousands[i, 2, 1] = "milióny";
+                thousands[i, 1, 0] = "tisíce";
+                thousands[i, 2, 0] = "milióny";
             }
         }
 
@@ -521,9 +521,9 @@ namespace cz.belletix.util
                     }
                 }
 
-                // The scale word is always appended, even for an all-zero group, so 1000000 gives
-                // "jedenmiliónmiliónů" in Czech.
-                result = result + this.thousands[dr[0], group, max];
+                // An all-zero group gets no scale word, so 1000000 gives "jedenmilión" in Czech.
+                if (dr[0] != 0 || dr[1] != 0 || dr[2] != 0)
+                    result = result + this.thousands[dr[0], group, max];
             }
             return result;
         }

@@ -28,6 +28,10 @@ namespace Backend.Tests.Util015
         public void WritesAnAmountInWords()
         {
             Assert.Equal("dvacetjednakorun", new CurrencyTranslator("CZK").GenerateText(21, 100));
+            Assert.Equal("dvatisícekorun", new CurrencyTranslator("CZK").GenerateText(2000, 100));
+            Assert.Equal("dvanácttisíckorun", new CurrencyTranslator("CZK").GenerateText(12000, 100));
+            Assert.Equal("jedenmiliónkorun", new CurrencyTranslator("CZK").GenerateText(1000000, 100));
+            Assert.Equal("onemilliondollars", new CurrencyTranslator("USD", "en").GenerateText(1000000, 100));
             Assert.StartsWith("minus", new CurrencyTranslator("EUR", "en").GenerateText(-5.25, 100));
         }
 
