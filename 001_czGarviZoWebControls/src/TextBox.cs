@@ -27,10 +27,10 @@ namespace cz.GarviZo.WebControls
  function htTextAreaMaxLen(obj, max) { 
    var text = obj.value.trim(); 
    if(text == null || text == '') return true; 
-   var enters = text.match(/\n/g || []).length; 
+   var enters = (text.match(/\n/g) || []).length; 
    if ((text.length + enters) <= max) return true; 
     text = text.substring(0, max).trim(); 
-   enters = text.match(/\n/g || []).length; 
+   enters = (text.match(/\n/g) || []).length; 
    var total = text.length + enters; 
    if (total <= max) { obj.value = text; return true; } 
    obj.value = text.substring(0, text.length - (total - max)); 

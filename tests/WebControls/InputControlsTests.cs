@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -21,6 +22,15 @@ namespace Backend.Tests.WebControls
             Assert.Contains("new AjaxSearch($('#asGuest_tbSearch')", page);
             Assert.Contains("$('#cpRoomColor').minicolors(", page);
             Assert.Contains("new QRCode(document.getElementById(\"qrBooking\")", page);
+            // the Note box's length script, run by node, cuts a note without line breaks to 40 characters
+            string limit = Regex.Match(page, @"function htTextAreaMaxLen[\s\S]*?return false;\s*}").Value;
+            var node = new ProcessStartInfo("node") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
+            using (Process process = Process.Start(node))
+            {
+                process.StandardInput.Write(limit + " var box = { value: 'x'.repeat(60) }; htTextAreaMaxLen(box, 40); console.log(box.value.length);");
+                process.StandardInput.Close();
+                Assert.Equal("40", process.StandardOutput.ReadToEnd().Trim());
+            }
             // the scripts and styles the controls register are served from the assemblies
             var resources = Regex.Matches(page, "(?:src|href)=\"/(WebResource\\.axd\\?[^\"]+)\"").Cast<Match>().Select(m => m.Groups[1].Value.Replace("&amp;", "&")).ToList();
             Assert.True(resources.Count >= 10);
