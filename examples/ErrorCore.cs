@@ -14,8 +14,8 @@ namespace Examples
     /// Reports an exception (ER1) and resends saved reports (ER3).
     /// ErrorCore &lt;folder&gt;: the report is written to the folder as text (FileSystemConnector).
     /// ErrorCore &lt;folder&gt; &lt;collector url&gt; &lt;license token&gt; [smtp port]: the report goes to the error
-    /// collector; a refused one is saved to the folder (binary) and, with an SMTP port, mailed through
-    /// 127.0.0.1; then the saved reports are sent again.
+    /// collector; a refused one is saved to the folder (binary) or, with an SMTP port and only if saving
+    /// fails, mailed through 127.0.0.1; then the saved reports are sent again.
     /// </summary>
     public static class ErrorCore
     {
@@ -33,7 +33,7 @@ namespace Examples
                     MailSenderTool.SmtpServer = "127.0.0.1";
                     MailSenderTool.SmtpPort = int.Parse(args[3]);
                     MailSenderTool.SmtpTimeout = 10000;
-                    fallbackHandlers.Insert(0, new EmailFallback { ProcessingResponse = eSaveResponse.HardError, MailSender = "errors@example.test", MailRecipient = "admin@example.test", MailSubject = "Error in {2}", MailFormat = eErrorFormat.PlainText });
+                    fallbackHandlers.Add(new EmailFallback { ProcessingResponse = eSaveResponse.HardError, MailSender = "errors@example.test", MailRecipient = "admin@example.test", MailSubject = "Error in {2}", MailFormat = eErrorFormat.PlainText });
                 }
             }
             ErrorModuleConfiguration.ManualConfig(1, "Examples", eProductType.GarviZo, connector, fallbackHandlers, () => new ClientAppBag { IDNode = 1, IDClientApp = 1 });
