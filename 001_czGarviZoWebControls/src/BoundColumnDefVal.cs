@@ -181,7 +181,7 @@ namespace cz.GarviZo.WebControls
                 }
                 else if (type.IsEnum)
                 {
-                    return 0;
+                    return Enum.ToObject(type, 0);
                 }
                 else
                 {
