@@ -64,6 +64,13 @@ namespace Backend.Tests.WebControls
             string print = session.Get("Inputs.aspx?mode=print");
             Assert.DoesNotContain("Calendar.setup", print);
             Assert.Contains("<span class=\"\">Late arrival</span>", print);
+
+            // a mistyped date comes back in its box instead of failing the page
+            var typo = new PageSession();
+            typo.Get("Inputs.aspx");
+            page = typo.PostBack("Inputs.aspx", new Dictionary<string, string> { ["calArrival"] = "31.31.2026" });
+            Assert.Equal(200, typo.Status);
+            Assert.Contains("value=\"31.31.2026\"", page);
         }
     }
 }
