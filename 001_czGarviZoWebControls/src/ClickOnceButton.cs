@@ -196,7 +196,7 @@ namespace cz.GarviZo.WebControls
         {
             // tato funkce zajisti, aby se pri stisknuti tlacitka odchytilo nastaveni validatoru
             return "if (typeof(Page_ClientValidate) == 'function') " +
-                    "{ if(Page_ClientValidate() == false) return false; } ";
+                    "{ if(Page_ClientValidate('" + HttpUtility.JavaScriptStringEncode(ValidationGroup) + "') == false) return false; } ";
         }
     
         /// <summary>
