@@ -61,7 +61,7 @@ namespace cz.GarviZo.WebControls
             if (!this.DesignMode && (!String.IsNullOrEmpty(_defaultValueField)))
             {
                 // Only data rows get the fallback. Header, footer and edit rows are left out.
-                if ((itemType == ListItemType.Item) | (itemType == ListItemType.AlternatingItem))
+                if ((itemType == ListItemType.Item) | (itemType == ListItemType.AlternatingItem) | (itemType == ListItemType.SelectedItem))
                     cell.DataBinding += new EventHandler(this.CellDataBinding);
             }
         }

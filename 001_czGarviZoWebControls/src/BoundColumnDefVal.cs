@@ -56,7 +56,7 @@ namespace cz.GarviZo.WebControls
             if (!DesignMode)
             {
                 // Only data rows get the handler; header and footer keep the base output.
-                if (itemType == ListItemType.Item || itemType == ListItemType.AlternatingItem)
+                if (itemType == ListItemType.Item || itemType == ListItemType.AlternatingItem || itemType == ListItemType.SelectedItem)
                 {
                     cell.DataBinding += new EventHandler(CellDataBinding);
                 }

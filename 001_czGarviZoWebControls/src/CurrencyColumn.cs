@@ -106,7 +106,7 @@ namespace cz.GarviZo.WebControls
                 {
                     // Only data rows are formatted; header, footer and edit rows keep the base
                     // behaviour.
-                    if (itemType == ListItemType.Item || itemType == ListItemType.AlternatingItem)
+                    if (itemType == ListItemType.Item || itemType == ListItemType.AlternatingItem || itemType == ListItemType.SelectedItem)
                     {
                         cell.DataBinding += new EventHandler(CellDataBinding);
                     }

@@ -182,7 +182,7 @@ namespace cz.ZentaVia.Web.Controls
 
 			if (!this.DesignMode && _maxTextLength > 0)
 			{
-                if (itemType == System.Web.UI.WebControls.ListItemType.Item || itemType == System.Web.UI.WebControls.ListItemType.AlternatingItem)
+                if (itemType == System.Web.UI.WebControls.ListItemType.Item || itemType == System.Web.UI.WebControls.ListItemType.AlternatingItem || itemType == System.Web.UI.WebControls.ListItemType.SelectedItem)
                     cell.DataBinding += new EventHandler(CellDataBinding);
 
 			}
