@@ -205,7 +205,7 @@ namespace cz.GarviZo.WebControls
             }
 
             object val = GetValue(tc.NamingContainer);
-            GridViewRow row = (GridViewRow)tc.NamingContainer;
+            object rowDataItem = DataBinder.GetDataItem(tc.NamingContainer);
             double fbValue;
             // Empty value shows EmptyDataText, or leaves the cell untouched when that is blank;
             // with FormatEmptyData it becomes a zero amount.
@@ -232,7 +232,7 @@ namespace cz.GarviZo.WebControls
             // to the formatter.
             string currency = (!String.IsNullOrEmpty(CurrencyCode) ? CurrencyCode : 
                 (!String.IsNullOrEmpty(CurrencyCodeField) ? 
-                    Convert.ToString(getDataValue(row.DataItem,CurrencyCodeField)) : string.Empty));
+                    Convert.ToString(getDataValue(rowDataItem,CurrencyCodeField)) : string.Empty));
             tc.Text = Util.ConvertToMoneyWeb(fbValue , currency);
 
             // CSS class appended by sign without a separating space; one class at most matches.
