@@ -32,14 +32,18 @@ namespace cz.GarviZo.WebControls
                 case eColumnSorting.Descending:
                     return String.Format("{0} DESC", DataField);
                 case eColumnSorting.Both:
+                    if (ViewState["ColumnSortOrder"] != null)
+                        _columnSortOrder = (eColumnSorting)ViewState["ColumnSortOrder"];
                     if (_columnSortOrder == eColumnSorting.Ascending)
                     {
                         _columnSortOrder = eColumnSorting.Descending;
+                        ViewState["ColumnSortOrder"] = _columnSortOrder;
                         return String.Format("{0} DESC", DataField);
                     }
                     else
                     {
                         _columnSortOrder = eColumnSorting.Ascending;
+                        ViewState["ColumnSortOrder"] = _columnSortOrder;
                         return String.Format("{0} ASC", DataField);
                     }
                 default:
@@ -69,6 +73,8 @@ namespace cz.GarviZo.WebControls
                 {
                     cell.Text = String.Format("count: {0}<BR>sum: {1}", _count, _sum);
                 }
+                _count = 0;
+                _sum = 0;
             }
         }
 
