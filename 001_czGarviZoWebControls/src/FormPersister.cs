@@ -234,9 +234,9 @@ namespace cz.GarviZo.WebControls
         // Keys are copied first because the dictionary cannot change while enumerated.
         foreach (string key in new List<string>(script.Keys))
         {
-          // Prefix match also hits other pages whose path begins with this one, e.g. "/room" and
-          // "/rooms".
-          if (key.StartsWith(clrScript))
+          // Only this page's key and its "path#..." contexts match; another page whose path
+          // begins with this one, e.g. "/rooms" for "/room", is kept.
+          if (key == clrScript || key.StartsWith(clrScript + '#'))
           {
             script[key].Clear();
             script.Remove(key);
@@ -269,7 +269,7 @@ namespace cz.GarviZo.WebControls
         return;
 
       string scriptName = FormPersister.ScriptName;
-      // Without a bookmark, every key starting with this name is removed, including all bookmarks.
+      // Without a bookmark, this key and every key below it ("name#...") are removed, including all bookmarks.
       if (!string.IsNullOrEmpty(contextName))
         scriptName += '#' + contextName;
 
@@ -288,7 +288,7 @@ namespace cz.GarviZo.WebControls
         // clear all related contexts
         foreach (string key in new List<string>(script.Keys))
         {
-          if (key.StartsWith(scriptName))
+          if (key == scriptName || key.StartsWith(scriptName + '#'))
           {
             script[key].Clear();
             script.Remove(key);
