@@ -19,7 +19,7 @@ namespace cz.GarviZo.WebControls.Forms
     {
       get
       {
-        if (_lngKey == null) return this.ID.ToLower();
+        if (_lngKey == null) return (this.ID != null) ? this.ID.ToLower() : null;
         return _lngKey;
       }
       set { _lngKey = (value != null) ? value.ToLower() : null; }
