@@ -64,7 +64,7 @@ namespace cz.GarviZo.WebControls.Forms
 						// trails the list.
 						writer.Write (_staticItemSeparator);
 					}
-					writer.Write (this.Items[i].Text);
+					writer.Write (HttpUtility.HtmlEncode(this.Items[i].Text));
 				}
 			}
 			if (!prvni)
