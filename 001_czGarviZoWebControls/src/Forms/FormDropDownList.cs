@@ -69,8 +69,8 @@ namespace cz.GarviZo.WebControls.Forms
         // selected item's text is HTML encoded.
         if (this.Items.Count <= 0 || this.SelectedIndex == _defaultItemIndex)
         {
-          if (string.IsNullOrEmpty(_staticText)) writer.Write("<span>&nbsp;</span>");
-          else writer.Write("<span>{0}</span>", _staticText);
+          if (string.IsNullOrEmpty(StaticText)) writer.Write("<span>&nbsp;</span>");
+          else writer.Write("<span>{0}</span>", StaticText);
           
         }
         else writer.Write("<span>{0}</span>", HttpUtility.HtmlEncode(this.SelectedItem.Text));
