@@ -59,8 +59,8 @@ namespace cz.GarviZo.WebControls {
 
         //******************************************************************************
         protected virtual object SaveViewState() {
-            // Only a change made while tracking is saved; otherwise null is returned, so an
-            // unchanged item adds nothing to the view state.
+            // Only a change made while tracking, or a value restored from view state, is saved;
+            // otherwise null is returned, so an unchanged item adds nothing to the view state.
             if (_enabledChanged) return _enabled;
                                  else return null;
         }
@@ -70,6 +70,7 @@ namespace cz.GarviZo.WebControls {
             // State must be the bool returned by SaveViewState; any other type makes the cast
             // throw.
             _enabled = (bool)state;
+            _enabledChanged = true;
         }
         #endregion
     }
