@@ -105,13 +105,13 @@ namespace cz.GarviZo.WebControls
         if (string.IsNullOrEmpty(caption)) caption = string.Format("Tab {0}", (i + 1));
 
         // render tric
-        string triClass = string.IsNullOrEmpty(tab.CssClass) ? null : string.Format(" class=\"{0}\"", tab.CssClass);
+        string triClass = (tab == null || string.IsNullOrEmpty(tab.CssClass)) ? null : string.Format(" class=\"{0}\"", tab.CssClass);
         // is Active?
-        if (i == this.ActiveViewIndex && _activeTabStatic) writer.Write(string.Format("<td{1}><div class=\"active\" id=\"{2}\">{0}</div></td>", caption, triClass, tab.ClientID));
+        if (i == this.ActiveViewIndex && _activeTabStatic) writer.Write(string.Format("<td{1}><div class=\"active\" id=\"{2}\">{0}</div></td>", caption, triClass, Views[i].ClientID));
         else
         {
           // is Disabled?
-          if (!tab.Enabled)
+          if (tab != null && !tab.Enabled)
           {
             // In Hidden mode disabled tabs are skipped, so rendered cells no longer line up with
             // view indexes.
@@ -124,11 +124,11 @@ namespace cz.GarviZo.WebControls
           string postLink = null;
           // Without a NavigateUrl the tab posts back with its view index; OnClientClick runs first
           // and may stop the postback by returning.
-          if (string.IsNullOrEmpty(tab.NavigateUrl))
+          if (tab == null || string.IsNullOrEmpty(tab.NavigateUrl))
           {
             clientClick = "javascript:void(0);";
             postLink = " onclick=\"";
-            if (!string.IsNullOrEmpty(tab.OnClientClick)) postLink += tab.OnClientClick + " ";
+            if (tab != null && !string.IsNullOrEmpty(tab.OnClientClick)) postLink += tab.OnClientClick + (tab.OnClientClick.TrimEnd().EndsWith(";") ? " " : "; ");
             postLink += Page.ClientScript.GetPostBackEventReference(this, i.ToString());
             postLink += "\"";
           }
@@ -137,7 +137,7 @@ namespace cz.GarviZo.WebControls
           // normal
           string cssClass = (i == this.ActiveViewIndex) ? " class=\"active\"" : string.Empty;
           writer.Write(string.Format("<td{3}><a{4} id=\"{5}\" href=\"{0}\"{2}>{1}</a></td>",
-            clientClick, caption, postLink, triClass, cssClass, tab.ClientID));
+            clientClick, caption, postLink, triClass, cssClass, Views[i].ClientID));
         }
       }
       writer.Write("</tr></table>");
@@ -154,9 +154,9 @@ namespace cz.GarviZo.WebControls
       if (!_height.IsEmpty) writer.AddStyleAttribute(HtmlTextWriterStyle.Height, _height.ToString());
       writer.RenderBeginTag(HtmlTextWriterTag.Div);
 
-      // Assumes ActiveViewIndex points at a TabPanel; any other view type, or no active view (-1),
-      // throws here.
-      string cssTabClass = ((TabPanel)Views[this.ActiveViewIndex]).CssClass;
+      // A view other than a TabPanel has no CSS class; no active view (-1) throws here.
+      TabPanel activeTab = Views[this.ActiveViewIndex] as TabPanel;
+      string cssTabClass = (activeTab != null) ? activeTab.CssClass : null;
       string contentCssClass = !string.IsNullOrEmpty(cssTabClass) ? "content " + cssTabClass : "content";
 
       // TabTop variant

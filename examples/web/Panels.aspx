@@ -46,6 +46,9 @@
       <gz:TabPanel ID="tabClosed" runat="server" Caption="Archive" Enabled="false">
         <p>Not reachable: the tab is disabled.</p>
       </gz:TabPanel>
+      <asp:View ID="viewNotes" runat="server">
+        <p>Notes: none.</p>
+      </asp:View>
     </gz:TabView>
 
     <h2>FramePanel</h2>

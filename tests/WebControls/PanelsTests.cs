@@ -17,6 +17,7 @@ namespace Backend.Tests.WebControls
             Assert.Contains("<div class=\"active\" id=\"tabGuests\">Guests</div>", page);
             Assert.Contains("onclick=\"__doPostBack('tvMain','1')\">Rooms</a>", page);
             Assert.Contains("<div class=\"disabled\">Archive</div>", page);
+            Assert.Contains("<a id=\"viewNotes\" href=\"javascript:void(0);\" onclick=\"__doPostBack('tvMain','4')\">Tab 5</a>", page);
             Assert.Contains("<img src=\"images/pnlPrint.gif\"", page);
 
             // the Rooms tab clicked after collapsing the panels in the browser
@@ -32,6 +33,11 @@ namespace Backend.Tests.WebControls
             Assert.Contains("CollapsePanel changed to collapsed.", page);
             Assert.Contains("id=\"cpDetails_cnt\" style=\"display:none;\"", page);
             Assert.Contains("<img src=\"/images/expand.gif\"", page);
+
+            // a plain View in the TabView is a tab too
+            page = session.PostBack("Panels.aspx", new Dictionary<string, string> { ["__EVENTTARGET"] = "tvMain", ["__EVENTARGUMENT"] = "4" });
+            Assert.Contains("<div class=\"active\" id=\"viewNotes\">Tab 5</div>", page);
+            Assert.Contains("Notes: none.", page);
         }
     }
 }
