@@ -654,7 +654,7 @@ namespace cz.GarviZo.WebControls
 				// Cells are indexed by column, so a cell only renders when its column is visible.
 				// Column styles are written first, so they become the attributes of that cell's
 				// tag.
-				for (int i=0;i<it.Controls.Count;i++) 
+				for (int i=0;i<it.Controls.Count && i<Columns.Count;i++) 
 				{
 					// jen pokud je sloupec viditelny
 					if(Columns[i].Visible)
@@ -948,10 +948,10 @@ namespace cz.GarviZo.WebControls
 			dgi.Cells.Add(tc);
 
 			// An index at or past Items.Count puts the separator at the end, in front of the
-			// footer when a footer is shown. This assumes the footer is the last child.
+			// last child: the bottom pager when paging, else the footer when a footer is shown.
 			if (index >= Items.Count) {
 				// Last one item
-				if (ShowFooter) {
+				if (ShowFooter || AllowPaging) {
 					Controls[0].Controls.AddAt(Controls[0].Controls.Count-1, dgi);
 				} else {
 					Controls[0].Controls.Add(dgi);

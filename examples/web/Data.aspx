@@ -41,6 +41,9 @@
         DataTable t = MakeReservations();
         dgReservations.DataSource = t;
         dgReservations.DataBind();
+        dgPaged.DataSource = t;
+        dgPaged.DataBind();
+        dgPaged.InsertSeparator(dgPaged.Items.Count, "End of the page");
         gvReservations.DataSource = t;
         gvReservations.DataBind();
         krReservations.DataSource = t;
@@ -111,6 +114,10 @@
         <gz:CurrencyColumn DataField="Price" CurrencyField="Currency" HeaderText="Price" NegativeCssClass="negative" PositiveCssClass="positive" ZeroCssClass="zero" />
         <gz:BoundColumnDefVal DataField="Deposit" HeaderText="Deposit" DefaultValue="0" DefaultValueText="none" DefaultClass="zero" />
       </Columns>
+    </gz:cssDataGrid>
+    <p>cssDataGrid with generated columns after a declared one, paging and a separator at the end:</p>
+    <gz:cssDataGrid ID="dgPaged" runat="server" CssClass="grid" AllowPaging="true" PageSize="2">
+      <Columns><asp:BoundColumn DataField="Guest" HeaderText="Guest" /></Columns>
     </gz:cssDataGrid>
 
     <h2>lngGridView with CurrencyField and EllipsisBoundFiled</h2>

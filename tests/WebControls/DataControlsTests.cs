@@ -20,6 +20,11 @@ namespace Backend.Tests.WebControls
             Assert.Contains("<td class=\"zero\">none</td>", page);
             Assert.Contains("<td title=\"Late arrival after midnight, please keep the key at the reception desk\">Late arrival after \u2026</td>", page);
             Assert.Contains("class=\"negative\">-45", page);
+            // cssDataGrid: generated columns follow the declared one; the separator goes before the bottom pager
+            string paged = page.Substring(page.IndexOf("id=\"dgPaged\""));
+            Assert.Contains("<td>Alice Novak</td><td>1</td><td>Alice Novak</td>", paged);
+            Assert.Contains(">End of the page</td>", paged);
+            Assert.Contains("<a href=\"javascript:__doPostBack(&#39;dgPaged$", paged);
             // DynamicGridView: the mask of the checked columns leaves Note out
             string dynamic = page.Substring(page.IndexOf("id=\"dgvDynamic\""));
             Assert.Contains("<th scope=\"col\">Guest</th><th scope=\"col\">Room</th><th scope=\"col\">Price</th>", dynamic);
