@@ -49,7 +49,7 @@ namespace cz.GarviZo.WebControls
 				{
 					writer.Write("&nbsp;"); return;
 				}
-				writer.Write("<span>{0}</span>", base.SelectedItem.Text);
+				writer.Write("<span>{0}</span>", HttpUtility.HtmlEncode(base.SelectedItem.Text));
 				return;
 			}
 			base.Render(writer);
