@@ -164,10 +164,10 @@ namespace cz.GarviZo.WebControls
 					(NavigateURL.StartsWith("~") ? ResolveUrl(NavigateURL) : NavigateURL));
 
 				// add script
-				if (!String.IsNullOrEmpty(_oldOnClientClick) && _oldOnClientClick.LastIndexOf(';') < 0)
+				if (!String.IsNullOrEmpty(_oldOnClientClick) && !_oldOnClientClick.TrimEnd().EndsWith(";"))
 				{
-					// A separator is added only when the existing script contains no semicolon at
-					// all. For example, "check()" becomes "check();window.location = ...".
+					// A separator is added only when the existing script does not end with a
+					// semicolon. For example, "check()" becomes "check();window.location = ...".
 					OnClientClick = OnClientClick + ";" + _href;
 				}
 				else
