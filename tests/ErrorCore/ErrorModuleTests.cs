@@ -78,6 +78,29 @@ namespace Backend.Tests.ErrorCore
         }
 
         [Fact]
+        public void ProcessException_AppRelativePathRoot_WritesUnderTheProgramFolder()
+        {
+            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Path.GetFileName(ReportRoot));
+            string workingFolder = Directory.GetCurrentDirectory();
+            // a service's working folder is not its program's folder
+            Directory.SetCurrentDirectory(Path.GetTempPath());
+            try
+            {
+                Configure(new FileSystemConnector { PrintFormat = eErrorFormat.PlainText, PathFormat = "{0}/{5}.txt", PathRoot = "~/" + Path.GetFileName(ReportRoot) });
+
+                var hash = ErrorModule2.ProcessException(new InvalidOperationException("disk is full"));
+
+                Assert.Contains("Error hash: " + hash, File.ReadAllText(Directory.GetFiles(Path.Combine(folder, "GarviZo")).Single()));
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(workingFolder);
+                if (Directory.Exists(folder))
+                    Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void ProcessException_RestConnectorRefused_FallsBackByPriorityFromAppConfig()
         {
             using (var collector = new ErrorCollectorServer(Ports.Free()))

@@ -35,13 +35,13 @@ namespace cz.GarviZo.Error.Core.Tools
             {
                 if (!string.IsNullOrEmpty(HttpRuntime.AppDomainAppVirtualPath))
                 {                    
-                    dirPath = Directory.CreateDirectory(VirtualPathUtility.ToAbsolute(Path.GetDirectoryName(filePath))).FullName;
+                    dirPath = Directory.CreateDirectory(Path.Combine(HttpRuntime.AppDomainAppPath, string.Join(Path.DirectorySeparatorChar.ToString(), tmp.Skip(1).Take(tmp.Count() - 2).ToArray()))).FullName;
                 }
                 else
                 {
-                    // This drops the "~" and the file name, so "~/logs/a.txt" becomes "logs".
-                    dirPath = string.Join(Path.DirectorySeparatorChar.ToString(), tmp.Skip(1).Take(tmp.Count() - 2).ToArray());
-                    Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, dirPath));
+                    // This drops the "~" and the file name, so "~/logs/a.txt" becomes "logs" under the base directory.
+                    dirPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, string.Join(Path.DirectorySeparatorChar.ToString(), tmp.Skip(1).Take(tmp.Count() - 2).ToArray()));
+                    Directory.CreateDirectory(dirPath);
                 }
             }
             else

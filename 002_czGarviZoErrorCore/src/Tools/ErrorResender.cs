@@ -48,7 +48,13 @@ namespace cz.GarviZo.Error.Core.Tools
                         continue;
                     }
 
-                    var dirInfo = new DirectoryInfo(fsHandler.PathRoot);
+                    // An app-relative root ("~/errors") is saved by ErrorFileSaver under the application folder.
+                    string root = fsHandler.PathRoot;
+                    if (root.Split(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar)[0] == "~")
+                    {
+                        root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, root.Substring(1).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
+                    }
+                    var dirInfo = new DirectoryInfo(root);
                     if (string.IsNullOrEmpty(HttpRuntime.AppDomainAppVirtualPath))
                     {
                         totalCount += dirInfo.EnumerateFiles("*.errorbinary", SearchOption.AllDirectories).Count();
