@@ -135,7 +135,7 @@ namespace cz.GarviZo.Interfaces.Onity
 
             log.Write(LogPriority.MESSAGE, "Odpověď serveru: {0}", BytesToHex(response));
 
-            if ((response != null) && (response[0] == ACK))
+            if ((response != null) && (response[0] == ACK) && (response.Length == 1))
             {
                 log.Write(LogPriority.MESSAGE, "Obdrženo ACK. Čeká se na odpověď kódovače.");
                 response = getResponse(60 * 1000);

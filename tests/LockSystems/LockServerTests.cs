@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Net;
 using System.Net.Security;
 using System.Net.Sockets;
 using System.Net.WebSockets;
@@ -149,6 +150,35 @@ namespace Backend.Tests
             string coded = _encoders.SaltoOutput.ToString();
             Assert.Contains("Salto CN: 1 card(s), room 201, coder 2, from 14.12.2026 14:00 to 16.12.2026 10:00", coded);
             Assert.Contains("Salto CNM: mobile key, room 202, phone +420777123456, from 14.12.2026 14:00 to 16.12.2026 10:00", coded);
+        }
+
+        [Fact]
+        public void OnityTakesTheReplyThatCameWithTheAck()
+        {
+            // an encoder whose ACK and reply arrive in one read
+            var encoder = new TcpListener(IPAddress.Loopback, 0);
+            encoder.Start();
+            byte[] reply = { Onity.ACK, Onity.STX, Onity.SEP, (byte)'C', (byte)'N', (byte)'1', Onity.SEP, (byte)'2', Onity.SEP, Onity.ETX, 0 };
+            ThreadPool.QueueUserWorkItem(_ =>
+            {
+                using (TcpClient client = encoder.AcceptTcpClient())
+                {
+                    client.GetStream().Read(new byte[256], 0, 256);
+                    client.GetStream().Write(reply, 0, reply.Length);
+                }
+            });
+            try
+            {
+                Directory.CreateDirectory("log");
+                using (var onity = new Onity("127.0.0.1", ((IPEndPoint)encoder.LocalEndpoint).Port, false, false, new LogBase("log/lockserver-tests.log.html", 5)))
+                {
+                    Assert.True(onity.CodeCard(new byte[] { Onity.STX, Onity.SEP, Onity.ETX, 0 }).Success);
+                }
+            }
+            finally
+            {
+                encoder.Stop();
+            }
         }
 
         static void OpenSsl(string arguments, string folder)
