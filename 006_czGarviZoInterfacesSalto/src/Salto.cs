@@ -188,11 +188,11 @@ namespace cz.GarviZo.Interfaces.Salto
 
 			string[] receivedData = message.Split(new[]{'|'});
 			var len = receivedData.Length;
-			// A minimal reply "STX|OK|ETX" splits into four parts: the STX prefix, the code, the
-			// ETX tail and one more, so fewer than four parts cannot carry a result code.
-			if (len < 4) 
+			// A minimal reply "STX|OK|ETX" splits into three parts: the STX prefix, the code and
+			// the ETX tail, so fewer than three parts cannot carry a result code.
+			if (len < 3) 
 			{
-				log.Write(LogPriority.DEBUG, string.Format("Chyba formatu: Ocekavame alespon 4 pole, mame {0}",len));
+				log.Write(LogPriority.DEBUG, string.Format("Chyba formatu: Ocekavame alespon 3 pole, mame {0}",len));
 				return new LockResponse(false, "IR", TryGetErrorMsg("IR"));
 			}
 			// The first part may begin with ACK, so only its last character is checked for STX.
