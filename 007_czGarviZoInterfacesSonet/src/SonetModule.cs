@@ -491,7 +491,7 @@ namespace cz.GarviZo.Interfaces.Sonet
                 if (log != null)
                 {
                     log.Write(LogPriority.ERROR, "Missing language string");
-                    log.Write(LogPriority.STACKTRACE, "String '{0}' is missing in the source '{1}' for the language {2} [{3}].", StringName, res.BaseName, cul.DisplayName, cul.Name);
+                    log.Write(LogPriority.STACKTRACE, "String '{0}' is missing in the source '{1}' for the language {2} [{3}].", StringName, res?.BaseName, cul?.DisplayName, cul?.Name);
                 }
                 // Falls back to the key itself so the caller always gets a non-empty text.
                 return StringName;
