@@ -35,6 +35,9 @@ namespace Backend.Tests.Components
                 "<groups><add id=\"1\" name=\"products\" localPath=\"" + dir + "/img\" relPath=\"/img\" filePattern=\"product{0}\"><types>" +
                 "<add imageType=\"Thumbnail\" maxSize=\"40, 40\" suffix=\"_t\" targetFormat=\"PNG\" watermark=\"mark\" />" +
                 "<add imageType=\"Detail\" suffix=\"_d\" />" +
+                "</types></add>" +
+                "<add id=\"2\" name=\"banners\" localPath=\"" + dir + "/img\" relPath=\"/img\" filePattern=\"banner{0}\"><types>" +
+                "<add imageType=\"Thumbnail\" maxSize=\"40, 40\" resize=\"Crop\" />" +
                 "</types></add></groups></ImageFactory></ZentaVia></configuration>");
             return configFile;
         }
@@ -72,6 +75,27 @@ namespace Backend.Tests.Components
                 Assert.Equal(new Size(100, 80), detail.Size);
                 Assert.Equal(Color.Red.ToArgb(), detail.GetPixel(99, 79).ToArgb());
             }
+        }
+
+        private static void Crop()
+        {
+            using (Bitmap original = new Bitmap(new MemoryStream((byte[])ConfiguredDomain.Argument)))
+            {
+                try
+                {
+                    ConfiguredDomain.Result = ImageFactory.ResizeBitmapIfNeeded(2, eImageType.Thumbnail, original).Size;
+                }
+                catch (ImageFactoryException ex)
+                {
+                    ConfiguredDomain.Result = ex.GetType().Name;
+                }
+            }
+        }
+
+        [Fact]
+        public void CropsAnImageTooLargeOnOneSideOnly()
+        {
+            Assert.Equal(new Size(40, 30), ConfiguredDomain.Run(WriteConfiguration(), Png(100, 30, Color.Red), Crop));
         }
 
         [Fact]

@@ -373,10 +373,9 @@ namespace cz.ZentaVia.Components.Graphics
 
 			try
 			{
-				// Crops from the top-left corner to exactly the bounds. When only one side is too
-				// large, the rectangle reaches past the other side and Clone throws, which is
-				// wrapped below.
-				return source.Clone(new Rectangle(Point.Empty, bounds), source.PixelFormat);
+				// Crops from the top-left corner to the bounds; a side that already fits keeps its
+				// own length.
+				return source.Clone(new Rectangle(0, 0, Math.Min(source.Width, bounds.Width), Math.Min(source.Height, bounds.Height)), source.PixelFormat);
 			}
 			catch (Exception ex)
 			{
