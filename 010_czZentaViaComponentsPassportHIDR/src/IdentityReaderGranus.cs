@@ -30,9 +30,10 @@ namespace cz.ZentaVia.Components.PassportHIDReader
                     // Encoding.Default is the machine's ANSI code page, so the same bytes can
                     // decode differently on machines with other regional settings.
                     string text = Encoding.Default.GetString(readBuffer);
-                    if (this.OnDataRead != null)
+                    var onDataRead = this.OnDataRead;
+                    if (onDataRead != null)
                     {
-                        this.OnDataRead(text);
+                        onDataRead(text);
                     }
                 }
             };
@@ -40,23 +41,44 @@ namespace cz.ZentaVia.Components.PassportHIDReader
 
         /// <summary>
         /// Blocks until the next OnDataRead or the timeout and throws TimeoutException if nothing
-        /// arrived. Each call adds one more handler to OnDataRead and never removes it.
+        /// arrived. Each call adds one handler to OnDataRead and removes it before returning.
         /// </summary>
         public string ReadRawData(int millisecondsTimeout)
         {
             var reset = new AutoResetEvent(false);
             var returnData = string.Empty;
             var dataReaded = false;
-            OnDataRead += (data) =>
+            var released = false;
+            Action<string> handler = (data) =>
             {
-                returnData = data;
-                dataReaded = true;
-                reset.Set();
+                lock (reset)
+                {
+                    if (released)
+                    {
+                        return;
+                    }
+                    returnData = data;
+                    dataReaded = true;
+                    reset.Set();
+                }
             };
+            OnDataRead += handler;
 
-            // WaitOne's return value is not used; the dataReaded flag decides between returning
-            // and throwing.
-            reset.WaitOne(millisecondsTimeout);
+            try
+            {
+                // WaitOne's return value is not used; the dataReaded flag decides between returning
+                // and throwing.
+                reset.WaitOne(millisecondsTimeout);
+            }
+            finally
+            {
+                OnDataRead -= handler;
+                lock (reset)
+                {
+                    released = true;
+                    reset.Dispose();
+                }
+            }
             if (!dataReaded)
             {
                 throw new System.TimeoutException();
