@@ -91,9 +91,12 @@ namespace cz.ZentaVia.Components.PassportHIDReader.Parsers
             _pci.IDNumber = _lines[0].Substring(3, firstLineSeparator - 3);
 
             var secondLineSeparatorIndex = _lines[0].IndexOf("/");
-            // The first name ends at the first space on the line, so that space must come after
-            // "/"; otherwise the length is negative and Substring throws.
-            var n1 = _lines[0].IndexOf(' ');
+            // The first name ends at the first space after "/", or at the next "^" when no space
+            // comes before it.
+            var nameEnd = _lines[0].IndexOf('^', secondLineSeparatorIndex + 1);
+            if (nameEnd < 0) nameEnd = _lines[0].Length;
+            var n1 = _lines[0].IndexOf(' ', secondLineSeparatorIndex + 1, nameEnd - secondLineSeparatorIndex - 1);
+            if (n1 < 0) n1 = nameEnd;
             _pci.LastName = _lines[0].Substring(firstLineSeparator + 1, secondLineSeparatorIndex - firstLineSeparator - 1);
             _pci.FirstName = _lines[0].Substring(secondLineSeparatorIndex + 1, n1 - secondLineSeparatorIndex - 1);
 
