@@ -311,11 +311,11 @@ namespace cz.ZentaVia.Web.Controls
             tbSearch.AutoCompleteType = AutoComplete ? AutoCompleteType.Search : AutoCompleteType.None;
             tbSearch.Width = _width;
 
-            if (!ManualCss)
+            if (!ManualCss && !_width.IsEmpty)
             {
                 // The numeric part of the width is used as pixels whatever its unit. Width 200
-                // gives a 182px link and a 208px list.
-                hypResData.Width = Unit.Pixel(((int)_width.Value) - 18);
+                // gives a 182px link and a 208px list; without a width none is set.
+                hypResData.Width = Unit.Pixel(Math.Max(0, ((int)_width.Value) - 18));
                 lstResult.Width = Unit.Pixel(((int)_width.Value) + 8);
             }
             else
