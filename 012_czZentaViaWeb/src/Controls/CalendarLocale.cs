@@ -97,6 +97,7 @@ namespace cz.ZentaVia.Web.Controls {
             _knownLocales.Add("sk-sk", CalendarLocale.Slovak());
             // Keys are lowercase; AddLocale and GetLocale lowercase their input to match.
             _knownLocales.Add("de-ge", CalendarLocale.German());
+            _knownLocales.Add("de-de", CalendarLocale.German());
             _knownLocales.Add("ru-ru", CalendarLocale.Russian());
             _knownLocales.Add("en-gb", CalendarLocale.English());
         }
