@@ -48,7 +48,7 @@ namespace Backend.Tests.WebControls
             {
                 ["__EVENTTARGET"] = "ctl00$btnConfirm", ["ctl00$cphMain$tbName"] = "Sea suite",
             });
-            Assert.Contains("window.parent.CntxWindowClose('roomSaved(\"Room 5 renamed to Sea suite\")');", page);
+            Assert.Contains("window.parent.CntxWindowClose('roomSaved(\\\"Room 5 renamed to Sea suite\\\")');", page);
         }
     }
 }

@@ -192,7 +192,7 @@ namespace cz.ZentaVia.Web.Controls
 
             string callback = this.Callback;
             if (string.IsNullOrEmpty(callback) || string.Equals(callback, "null", StringComparison.OrdinalIgnoreCase)) return string.Empty;
-            string jsData = data == null ? string.Empty : data is string ? "\"" + data + "\"" : data.ToString();                           
+            string jsData = data == null ? string.Empty : data is string ? "\"" + System.Web.HttpUtility.JavaScriptStringEncode((string)data) + "\"" : data.ToString();                           
 
             int arglsp = callback.IndexOf(')');
 
@@ -470,7 +470,7 @@ namespace cz.ZentaVia.Web.Controls
                 }
             }
 
-            js.AppendFormat("   window.parent.CntxWindowClose('{0}'); ", callBackJS);
+            js.AppendFormat("   window.parent.CntxWindowClose('{0}'); ", System.Web.HttpUtility.JavaScriptStringEncode(callBackJS));
             js.Append(" } ");
 
             RenderAlertQueue(js);
@@ -484,7 +484,7 @@ namespace cz.ZentaVia.Web.Controls
             StringBuilder js = new StringBuilder();
 
             js.Append(" function wndclose() {" +
-                   "    window.parent.CntxWindowCallback('" + callBackJS + "');  } "
+                   "    window.parent.CntxWindowCallback('" + System.Web.HttpUtility.JavaScriptStringEncode(callBackJS) + "');  } "
                    );
 
             RenderAlertQueue(js);
