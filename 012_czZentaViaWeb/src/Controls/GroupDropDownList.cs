@@ -95,8 +95,6 @@ namespace cz.ZentaVia.Web.Controls {
                 else {
                     if (newIdx == _groups[i].ItemStartIndex)
                         _groups[i].ShiftIndicesInternal(1, 0);
-                    else
-                        newIdx--;
 
                     if (_groups[i].ItemEndIndex > newIdx)
                         _groups[i].ShiftIndicesInternal(0, 1);
@@ -309,14 +307,14 @@ namespace cz.ZentaVia.Web.Controls {
                 return;
 
             object[] toLoad = (object[])o;
-            // Groups loaded from state have no parent set, so Add on them queues items instead of
-            // inserting them.
+            // Groups loaded from state are attached to the parent, so Add on them inserts items
+            // directly.
             _groups = new List<ListItemGroup>(toLoad.Length);
             for (int i = 0; i < toLoad.Length; i++) {
                 ListItemGroup nlig = new ListItemGroup();
                 nlig.LoadViewState(toLoad[i]);
 
-                _groups.Add(nlig);
+                Add(nlig);
             }
         }
 
