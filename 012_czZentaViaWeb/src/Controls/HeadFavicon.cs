@@ -26,8 +26,8 @@ namespace cz.ZentaVia.Web.Controls
             if (DesignMode)
                 return;
 
-            // In the head, the control is not rendered into it, so the link is added through the
-            // shared literal instead.
+            // In the head, the control renders the link itself; elsewhere the link is added through
+            // the shared literal instead.
             _isInHeader = isInHeader();
             if (_isInHeader || !Visible || string.IsNullOrEmpty(_iconUrl))
                 return;
@@ -41,10 +41,14 @@ namespace cz.ZentaVia.Web.Controls
 
         protected override void Render(HtmlTextWriter writer)
         {
-            // At runtime nothing is rendered; the link goes through the head literal. The table is
-            // only a designer placeholder.
+            // At runtime only a control placed in the head renders the link; otherwise it goes through
+            // the head literal. The table is only a designer placeholder.
             if (!DesignMode)
+            {
+                if (_isInHeader && !string.IsNullOrEmpty(_iconUrl))
+                    writer.Write("<link rel=\"shortcut icon\" href=\"" + (_iconUrl[0] == '~' ? ResolveUrl(_iconUrl) : _iconUrl) + "\" />");
                 return;
+            }
 
             writer.Write("<table><tr><td style=\"font-family:arial; font-size: 12px;background-color:#DBDDE9; padding: 3px; border: solid 1px #9EA6CC; border-left-color: #C7CBE1; border-top-color:#C7CBE1 ;\"><b>Head Favicon</b> - {0} ({1})</td></tr></table>", ID, _iconUrl);
         }
