@@ -76,9 +76,19 @@ namespace cz.ZentaVia.Web.Controls {
         }
 
         protected override void Render(HtmlTextWriter writer) {
-            // Outside the designer it renders nothing; the link reaches the page through the
-            // header controls instead.
-            if (!DesignMode) return;
+            // Outside the designer, a control inside the head writes its link here; elsewhere the
+            // link reaches the page through the header controls instead.
+            if (!DesignMode) {
+                if (_isInHeader && !string.IsNullOrEmpty(_cssUrl)) {
+                    string url = _cssUrl[0] == '~' ? Page.ResolveUrl(_cssUrl) : _cssUrl;
+                    string m = _media == eMedia.undefined ? "" : " media=\"" + _media.ToString() + "\"";
+                    string cssText = "<link rel=\"stylesheet\"" + m + " type=\"text/css\" href=\"" + url + "\" />";
+                    if (!string.IsNullOrEmpty(Browser))
+                        cssText = "<!--[if " + Browser + "]>\n" + cssText + "\n<![endif]-->\n";
+                    writer.Write(cssText);
+                }
+                return;
+            }
 
             writer.Write("<table><tr><td style=\"font-family:arial; font-size: 12px;background-color:#DBDDE9; padding: 3px; border: solid 1px #9EA6CC; border-left-color: #C7CBE1; border-top-color:#C7CBE1 ;\"><b>HeadLink CSS</b> - {0} ({1})</td></tr></table>",
                     ID, _cssUrl);
