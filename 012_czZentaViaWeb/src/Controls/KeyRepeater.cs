@@ -17,6 +17,7 @@ namespace cz.ZentaVia.Web.Controls {
 
         private string _dataKeyField;
         private ArrayList _dataKeys;
+        private bool _collectKeys;
 
         public string DataKeyField {
             get { return _dataKeyField; }
@@ -34,21 +35,30 @@ namespace cz.ZentaVia.Web.Controls {
         #region SaveLoad ViewState jen pri prvni prace s databindem
 
         /// <summary>
-        /// Keys are read from DataKeyField after each bind. Binding without a data source or key
+        /// Keys are read from DataKeyField while each item is bound. Binding without a data source or key
         /// field empties the saved keys.
         /// </summary>
         public override void DataBind() {
-            base.DataBind();
-
-            if (DataSource != null && !string.IsNullOrEmpty(_dataKeyField)) {
+            _collectKeys = DataSource != null && !string.IsNullOrEmpty(_dataKeyField);
+            if (_collectKeys) {
                 _dataKeys = new ArrayList();
-
-                foreach (object data in GetData())
-                    _dataKeys.Add(DataBinder.GetPropertyValue(data, _dataKeyField));
             }
             else if (_dataKeys != null) {
                 _dataKeys.Clear();
             }
+
+            try {
+                base.DataBind();
+            }
+            finally {
+                _collectKeys = false;
+            }
+        }
+
+        protected override void OnItemDataBound(RepeaterItemEventArgs e) {
+            if (_collectKeys && (e.Item.ItemType == ListItemType.Item || e.Item.ItemType == ListItemType.AlternatingItem))
+                _dataKeys.Add(DataBinder.GetPropertyValue(e.Item.DataItem, _dataKeyField));
+            base.OnItemDataBound(e);
         }
 
         /// <summary>
