@@ -45,7 +45,7 @@ namespace cz.ZentaVia.Web.Modules {
     protected override void FormatException(StringBuilder sb, Exception ex, bool isUnhandled) { 
       _data.IsExceptionHandled = !isUnhandled;
       _data.Exception = ex;
-      _data.ExceptionTargetSite = (ex.TargetSite != null) ? ex.TargetSite.ToString() : null;
+      _data.ExceptionTargetSite = (ex != null && ex.TargetSite != null) ? ex.TargetSite.ToString() : null;
     }
 
     protected override void FormatFormData(StringBuilder sb, HttpRequest request) {

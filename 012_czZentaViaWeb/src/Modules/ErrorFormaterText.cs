@@ -55,6 +55,7 @@ namespace cz.ZentaVia.Web.Modules
 		}
 
     private void WriteException(StringBuilder sb, Exception ex) {
+      if (ex == null) return;
 		  sb.AppendFormat("{0}\n\n", ex.Message);
       sb.AppendFormat("Type: {0}\n", ex.GetType());
 			sb.AppendFormat("Target: {0}\n", ex.TargetSite);
@@ -75,7 +76,7 @@ namespace cz.ZentaVia.Web.Modules
 
 		protected override void FormatInnerException(StringBuilder sb, Exception ex)
 		{
-			if (ex.InnerException == null) return;
+			if (ex == null || ex.InnerException == null) return;
 
 			if (!exHeaderAdded) {
 				exHeaderAdded = true;

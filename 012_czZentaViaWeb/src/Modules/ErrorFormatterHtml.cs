@@ -114,7 +114,7 @@ namespace cz.ZentaVia.Web.Modules
         /// three nested divs.
         /// </summary>
         protected override void FormatInnerException(StringBuilder sb, Exception ex) {
-            if (ex.InnerException == null) {
+            if (ex == null || ex.InnerException == null) {
                 return;
             }
             if (!exHeaderAdded) {
