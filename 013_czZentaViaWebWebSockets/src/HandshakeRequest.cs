@@ -103,7 +103,7 @@ namespace cz.ZentaVia.Web.WebSockets
             if (!string.Equals(_headers["Upgrade"], "websocket", StringComparison.OrdinalIgnoreCase))
                 return false;
             //must contains this
-            if (!string.Equals(_headers["Connection"], "upgrade", StringComparison.OrdinalIgnoreCase))
+            if (!(_headers["Connection"] ?? string.Empty).Split(',').Any(t => string.Equals(t.Trim(), "upgrade", StringComparison.OrdinalIgnoreCase)))
                 return false;
             //We ONLY support 13 (04-09-2011), not draft 13
             if (WebSocketVersion < 13)
