@@ -48,6 +48,7 @@ namespace cz.ZentaVia.Web.WebSockets
                 if (bytesReceived <= 0)
                 {
                     Close();
+                    Server.RemoveClient(this);
                     return;
                 }
 
