@@ -123,8 +123,8 @@ namespace cz.ZentaVia.Web.WebSockets {
 			_secure = secure;
 
 			_listener = new TcpListener(address, port);
-			// The thread is created once and a Thread cannot be restarted, so after one Start and
-			// Stop a second Start fails.
+			// A Thread cannot be restarted, so Start creates a fresh one when this one has already
+			// run.
 			_serverThread = new Thread(ServerThread);
 			_serverThread.IsBackground = true;
 			_serverThread.Name = "Server thread";
@@ -149,6 +149,12 @@ namespace cz.ZentaVia.Web.WebSockets {
 
 			// Bound here, so a busy port fails in the caller and not on the server thread.
 			_listener.Start();
+			if ((_serverThread.ThreadState & ThreadState.Unstarted) == 0) {
+				_serverThread = new Thread(ServerThread);
+				_serverThread.IsBackground = true;
+				_serverThread.Name = "Server thread";
+			}
+
 			_serverThread.Start();
 		}
 
@@ -218,7 +224,11 @@ namespace cz.ZentaVia.Web.WebSockets {
 				catch (ObjectDisposedException) {
 					break;
 				}
-				catch { }
+				catch {
+					if (_stopSignal.WaitOne(0)) {
+						break;
+					}
+				}
 
 			} //while(true)
 		}
@@ -229,10 +239,15 @@ namespace cz.ZentaVia.Web.WebSockets {
 
 			try {
 			// get the transport layer TcpClient
-			TcpClient cli = ((TcpListener)result.AsyncState).EndAcceptTcpClient(result);
-			// Signalled right after the accept and before the TLS and handshake work, so slow
-			// clients do not block new connections.
-			_clientAccepted.Set();
+			TcpClient cli;
+			try {
+				cli = ((TcpListener)result.AsyncState).EndAcceptTcpClient(result);
+			}
+			finally {
+				// Signalled right after the accept, even a failed one, and before the TLS and
+				// handshake work, so slow clients do not block new connections.
+				_clientAccepted.Set();
+			}
 
 			// get stream
 			Stream stream = cli.GetStream();

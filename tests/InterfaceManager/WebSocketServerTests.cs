@@ -40,13 +40,13 @@ namespace Backend.Tests
             _server.Dispose();
         }
 
-        private NetworkStream Connect(string request = null)
+        private NetworkStream Connect(string request = null, string connection = "Upgrade")
         {
             var client = new TcpClient("127.0.0.1", _port);
             NetworkStream stream = client.GetStream();
             stream.ReadTimeout = 5000;
             string key = Convert.ToBase64String(Guid.NewGuid().ToByteArray());
-            request = request ?? "GET /lock HTTP/1.1\r\nHost: 127.0.0.1\r\nUpgrade: websocket\r\nConnection: Upgrade\r\nSec-WebSocket-Key: " + key + "\r\nSec-WebSocket-Version: 13\r\n\r\n";
+            request = request ?? "GET /lock HTTP/1.1\r\nHost: 127.0.0.1\r\nUpgrade: websocket\r\nConnection: " + connection + "\r\nSec-WebSocket-Key: " + key + "\r\nSec-WebSocket-Version: 13\r\n\r\n";
             byte[] data = Encoding.ASCII.GetBytes(request);
             stream.Write(data, 0, data.Length);
             string response = ReadHeaders(stream);
@@ -175,6 +175,33 @@ namespace Backend.Tests
         {
             Connect(request);
             Assert.StartsWith("HTTP/1.1 400 Bad Request\r\n", LastResponse);
+        }
+
+        [Fact]
+        public void HandshakeWithConnectionListIsAccepted()
+        {
+            Connect(connection: "keep-alive, Upgrade");
+            Assert.StartsWith("HTTP/1.1 101 Switching Protocols\r\n", LastResponse);
+        }
+
+        [Fact]
+        public void ClientThatHangsUpIsReportedDisconnected()
+        {
+            var gone = new ManualResetEventSlim();
+            _server.ClientDisconnect += (sender, id) => gone.Set();
+            Connect().Close();
+            Assert.True(gone.Wait(5000));
+        }
+
+        [Fact]
+        public void ServerStartsAgainAfterStop()
+        {
+            _server.Stop();
+            _server.Start();
+            SpinWait.SpinUntil(() => _server.State == eWebSocketServerState.Started, 5000);
+            NetworkStream stream = Connect();
+            SendFrame(stream, 0x81, Encoding.UTF8.GetBytes("again"));
+            Assert.Equal("AGAIN", Encoding.UTF8.GetString(ReadFrame(stream).Item2));
         }
 
         [Fact]
