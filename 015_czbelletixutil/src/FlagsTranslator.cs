@@ -55,9 +55,9 @@ namespace cz.belletix.util
             var retVal = "";
             foreach (Object enumVal in _dicTranslates.Keys)
             {
-                // Any overlap counts, so a combined enum member such as All = A|B also matches and
-                // adds its own text next to A and B.
-                if ((_flag & Convert.ToInt64(enumVal)) != 0)
+                // All bits of a key must be set, so a combined enum member such as All = A|B matches
+                // only when both A and B are set, and then adds its own text next to A and B.
+                if ((_flag & Convert.ToInt64(enumVal)) != 0 && (_flag & Convert.ToInt64(enumVal)) == Convert.ToInt64(enumVal))
                 {
                     retVal += _dicTranslates[enumVal] + _separator;
                 }
