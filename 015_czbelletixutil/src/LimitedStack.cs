@@ -13,7 +13,7 @@ namespace cz.belletix.util
         private int _maxSize = -1;
 
         #region konstruktor
-        public LimitedStack(int maxSize) : base(maxSize)
+        public LimitedStack(int maxSize) : base((maxSize > 0) ? maxSize : 0)
         {
             this._maxSize = maxSize;
         }
@@ -21,7 +21,7 @@ namespace cz.belletix.util
         /// <summary>
         /// The initial capacity is capped at maxSize. It affects only memory, not the limit.
         /// </summary>
-        public LimitedStack(int maxSize, int initialSize) : base((initialSize > maxSize) ? maxSize : initialSize)
+        public LimitedStack(int maxSize, int initialSize) : base((maxSize >= 0 && initialSize > maxSize) ? maxSize : initialSize)
         {
             this._maxSize = maxSize;
         }

@@ -56,6 +56,9 @@ namespace Backend.Tests.Util015
             Assert.Equal("c", stack.Pop());
             Assert.Equal("b", stack.Pop());
             Assert.Null(stack.Pop());
+            var unlimited = new LimitedStack(-1);
+            unlimited.Push("a"); unlimited.Push("b"); unlimited.Push("c");
+            Assert.Equal(3, unlimited.Count);
 
             var table = new DataTable();
             table.Columns.Add("N", typeof(string));
