@@ -17,6 +17,10 @@ namespace Backend.Tests.Util015
             Assert.Equal(new[] { "VAT", "Service charge 10%", "Levy fee" }, split.Select(x => x.Name));
             Assert.Equal(new[] { 16m, 10m, 2m }, split.Select(x => x.Value));
             Assert.All(split, x => Assert.Equal(100m, x.Base));
+
+            // Sri Lanka's 8.51 is 7.5 and the 1.01 levy
+            var sriLanka = TaxStructureProviderFactory.getTaxStructureProvider(eTaxStructureRegions.SriLanka);
+            Assert.Equal(new[] { 7.5m, 1.01m }, sriLanka.getTaxSturctureFromBase(8.51m, 100m).Select(x => x.Value));
         }
 
         [Fact]

@@ -25,7 +25,7 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
 
                            new TaxChargeBag(){Charge=10, Name="Service charge", ColName="SERVICECHARGE2", IsTax=false},
 
-                           new TaxChargeBag(){Charge=10.1M, Name="Tourism Development Levy (TDL)", ColName="TDL", IsTax=true},
+                           new TaxChargeBag(){Charge=1.01M, Name="Tourism Development Levy (TDL)", ColName="TDL", IsTax=true},
 
                            new TaxChargeBag(){Charge=12, Name="Value Added Tax (VAT)", ColName="VAT2", IsTax=true},
 
@@ -62,7 +62,7 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
             {
                 return new[]{
                     _Taxes[1],//7.5%
-                    _Taxes[3]//10.1%
+                    _Taxes[3]//1.01%
                 };
             }
 
@@ -78,7 +78,7 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
             {
                 return new[]{
                     _Taxes[2],//10%
-                    _Taxes[3]//10.1%
+                    _Taxes[3]//1.01%
                 };
             }
 
@@ -104,7 +104,7 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
                 return new[]
                            {
                                _Taxes[0],//8%
-                               _Taxes[3]//10.1%
+                               _Taxes[3]//1.01%
                            };
 
 
@@ -121,7 +121,7 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
                            {
                                _Taxes[0],//8%
                                _Taxes[1],//7.5%
-                               _Taxes[3]//10.1%
+                               _Taxes[3]//1.01%
                            };
 
             if (vatcharge == 19.8908M || vatcharge == 19.89M)
@@ -129,7 +129,7 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
                            {
                                _Taxes[0],//8%
                                _Taxes[2],//10%
-                               _Taxes[3]//10.1%
+                               _Taxes[3]//1.01%
                            };
 
             if (vatcharge == 23.2M)
@@ -204,7 +204,7 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
                 return new TaxChargeBag[]
                            {
                                _Taxes[2],//10%
-                               _Taxes[3],//10.1%
+                               _Taxes[3],//1.01%
                                _Taxes[7],//2.5%                               
                                _Taxes[8]//18%
                            };
