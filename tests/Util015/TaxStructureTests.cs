@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Linq;
 using cz.belletix.util.TaxStructureProviders;
@@ -50,6 +51,21 @@ namespace Backend.Tests.Util015
             Assert.Contains("T_CUSTOMTAX", columns);
             Assert.Equal(30m, table.Rows[1]["T_CUSTOMTAX"]);
             Assert.Equal("Service charge", thailand.getNameFromColName("T_SERVICECHARGE"));
+        }
+
+        [Fact]
+        public void AddsServiceChargeToTheBaseAndTakesAMissingBaseAsZero()
+        {
+            var table = new DataTable();
+            table.Columns.Add("BASE", typeof(decimal));
+            table.Columns.Add("VAT", typeof(decimal));
+            table.Rows.Add(DBNull.Value, 28m);
+            table.Rows.Add(100m, 28m);
+
+            TaxStructureProviderFactory.getTaxStructureProvider(eTaxStructureRegions.Africa).EditRealTaxVatBaseTable(table, "BASE", "VAT");
+
+            Assert.Equal(0m, table.Rows[0]["BASE"]);
+            Assert.Equal(110m, table.Rows[1]["BASE"]);
         }
     }
 }

@@ -183,7 +183,7 @@ namespace cz.belletix.util.TaxStructureProviders
 
             foreach (DataRow r in t.Rows)
             {
-                var b = Convert.ToDecimal(r[baseCol]);
+                var b = Util.ConvertDBDecimal(r[baseCol], 0);
                 var c = Convert.ToDecimal(r[chargeCol]);
 
                 TaxValueBag[] tx = getTaxSturctureFromBase(c, b);
@@ -241,7 +241,7 @@ namespace cz.belletix.util.TaxStructureProviders
 
             foreach (DataRow r in t.Rows)
             {
-                var v = Convert.ToDecimal(r[valueCol]);
+                var v = Util.ConvertDBDecimal(r[valueCol], 0);
                 var c = Convert.ToDecimal(r[chargeCol]);
 
                 TaxValueBag[] tx = null;
