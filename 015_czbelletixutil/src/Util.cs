@@ -560,9 +560,8 @@ namespace cz.belletix.util
 								string zbc;
 								if (caseSensitive) 
 								{
-									// Both branches already upper-case through
-									// ConvertToUpperNoSpaces, so case is ignored either way.
-									zbc = ConvertToUpperNoSpaces(row[column.ColumnName]).Trim();									
+									// Keeps the original letter case; only the ends are trimmed.
+									zbc = ConvertToString(row[column.ColumnName]).Trim();
 								}	 
 								else 
 								{					
@@ -573,7 +572,7 @@ namespace cz.belletix.util
 								
 								// Stored keys are normalised on the way in, so this compares
 								// normalised text with normalised text.
-								if (ConvertToUpperNoSpaces(tempData.Rows[i-1][column.ColumnName]) != zbc) 
+								if (ConvertToString(tempData.Rows[i-1][column.ColumnName]).Trim() != zbc) 
 								{
 									flag2 = false;
 									break;
@@ -596,7 +595,7 @@ namespace cz.belletix.util
 								string zb;
 								if (caseSensitive) 
 								{
-									zb = ConvertToUpperNoSpaces(row[column.ColumnName]).Trim();									
+									zb = ConvertToString(row[column.ColumnName]).Trim();
 								}	 
 								else 
 								{					
@@ -620,7 +619,7 @@ namespace cz.belletix.util
 							string zb;
 							if (caseSensitive) 
 							{
-								zb = ConvertToUpperNoSpaces(row[column.ColumnName]).Trim();									
+								zb = ConvertToString(row[column.ColumnName]).Trim();
 							}	 
 							else 
 							{					
