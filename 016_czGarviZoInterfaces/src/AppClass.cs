@@ -268,6 +268,11 @@ namespace cz.GarviZo.Interfaces
 
         private void ProcessModuleWarning(object sender, ModuleWarningEventArgs e)
         {
+            if (_mainWnd.InvokeRequired)
+            {
+                _mainWnd.BeginInvoke(new EventHandler<ModuleWarningEventArgs>(ProcessModuleWarning), sender, e);
+                return;
+            }
             Warning warn = Warning.Show(_mainWnd, e.Context, res, cul);
             _childWnds.Add(warn);
             warn.FormClosed += new FormClosedEventHandler(ChildWindowClosed);
