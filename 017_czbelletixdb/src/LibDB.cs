@@ -322,15 +322,15 @@ namespace cz.belletix.db
         }
 
         /// <summary>
-        /// Any transaction still held here is committed, not rolled back, before the connection
-        /// closes. This also runs from Dispose, so a caller who wants to discard work must call
-        /// transRollback first. The transaction is handled before the connection it belongs to.
+        /// Any transaction still held here is rolled back before the connection closes. This also
+        /// runs from Dispose, so a caller who wants to keep work must call transCommit first. The
+        /// transaction is handled before the connection it belongs to.
         /// </summary>
         private void CloseConnection()
         {
             if (_transaction != null)
             {
-                _transaction.Commit();
+                _transaction.Rollback();
                 _transaction.Dispose();
             }
             if (_connection != null)
@@ -484,9 +484,9 @@ namespace cz.belletix.db
             }
             catch (Exception ex)
             {
-                // Dropping the reference without Commit or Dispose means the CloseConnection in
-                // the finally block does not try to commit the failed transaction again. The state
-                // goes back to NotCreated.
+                // Dropping the reference without Rollback or Dispose means the CloseConnection in
+                // the finally block does not touch the failed transaction again. The state goes
+                // back to NotCreated.
                 this.ForceCloseTransaction();
                 throw new LibDBException("Nastala chyba pri potvrzovani transakce", ex);
             }
