@@ -120,6 +120,7 @@ namespace cz.belletix.db {
             switch (sqlEx.Number) {
                 case 1205:
                     return eDatabaseErrorType.Deadlock;
+                case -2:
                 case 823:
                 case 825:
                 case 845:
