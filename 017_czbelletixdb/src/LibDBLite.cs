@@ -50,7 +50,8 @@ namespace cz.belletix.db
             if (_connection != null) throw new InvalidOperationException("Connection is already created");
 
             _connection = new SqlConnection(_connStr);
-            _connection.Open();
+            try { _connection.Open(); }
+            catch { _connection.Dispose(); _connection = null; throw; }
         }
         /// <summary>
         /// Any open transaction is rolled back before the new connection is made.

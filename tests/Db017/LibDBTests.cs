@@ -35,7 +35,7 @@ namespace Backend.Tests.Db017
             {
                 var error = Assert.Throws<LibDBException>(() => db.getDataTable("select 1"));
                 Assert.Equal("Error processing query", error.Message);
-                Assert.Throws<LibDBException>(() => db.getResult("select 1"));
+                Assert.Equal("Error processing query", Assert.Throws<LibDBException>(() => db.getResult("select 1")).Message);
             }
         }
 
