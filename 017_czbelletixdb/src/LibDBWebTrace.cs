@@ -178,9 +178,9 @@ namespace cz.belletix.db
 
             if (DatabaseStats == null) { DatabaseStats = new List<QueriesStatBag[]>(); }
 
-            // This adds only one row per call. It assumes Databases grows by one before each Stop,
-            // so DatabaseStats index i stays matched to Databases[i].
-            if (Databases.Count > DatabaseStats.Count)
+            // This adds rows until there is one per database, so DatabaseStats index i stays
+            // matched to Databases[i].
+            while (Databases.Count > DatabaseStats.Count)
             {
                 // database entry has been added
                 DatabaseStats.Add(new QueriesStatBag[QueryTypeCount]);

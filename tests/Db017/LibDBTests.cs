@@ -80,6 +80,12 @@ namespace Backend.Tests.Db017
             Assert.Equal("backend:2" + Environment.NewLine + "other:1" + Environment.NewLine, trace.SerializeDatabaseNames());
             Assert.StartsWith("0-3:[2,", trace.SerializeQueryStats());
             Assert.Single(trace.Queries);
+
+            var interleaved = new LibDBWebTrace { QueryTracking = eQueryTracking.StatsOnly };
+            var first = interleaved.Start(eQueryType.getDataTable, "select 1", null, "backend");
+            interleaved.Start(eQueryType.exeQuery, "update", null, "other").Success();
+            first.Success();
+            Assert.StartsWith("0-3:[1,", interleaved.SerializeQueryStats());
         }
 
         [Fact]
