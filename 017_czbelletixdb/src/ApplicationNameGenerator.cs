@@ -22,10 +22,10 @@ namespace cz.belletix.db {
         /// Holds the length of the "Application Name=" key, so a match position plus this value
         /// lands on the first character of the value.
         /// </summary>
-        private static readonly int keyLength = "Application Name=".Length;
+        private static readonly int keyLength = KEY.Length;
 
         /// <summary>
-        /// regex for determining host, application name and timestamp (see issue #26688)
+        /// regex for determining host, application name and timestamp
         /// </summary>
         private static readonly Regex webAppDomainRegex =
             new Regex(@"^/LM/W3SVC/(\d+)/ROOT/([a-z0-9-_]+)-\d+-\d+$",
@@ -46,7 +46,7 @@ namespace cz.belletix.db {
             if (pos < 0) {
                 // A leading ';' is always added, so "Server=x;" becomes "Server=x;;Application
                 // Name=app;" with an empty segment in the middle.
-                return connString + ";Application Name=" + getApplicationName() + ";";
+                return connString + ";" + KEY + getApplicationName() + ";";
             } else {
                 pos += keyLength;
                 // The key sits at the very end of the string with no value, so the name is simply
@@ -105,7 +105,7 @@ namespace cz.belletix.db {
 
             // if web application, let show host, application name and timestamp when the
             // app has started as applicationName. This identifies the app instance, it's
-            // installation directory and initialization (by the timestamp). 21/06: issue #26688
+            // installation directory and initialization (by the timestamp).
             var m = webAppDomainRegex.Match(friendlyName);
             if (m.Success) {
                 // Group 2 is the application segment and group 1 is the site number, e.g.
