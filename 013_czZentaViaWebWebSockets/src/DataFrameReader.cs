@@ -69,9 +69,9 @@ namespace cz.ZentaVia.Web.WebSockets
 
         private bool ProcessHeader(ByteBuffer buffer)
         {
-            if (buffer.Length < 2) return false;
+            if (buffer.Length < DataFrame.HEADER_MINBYTES) return false;
 
-            byte[] data = buffer.Read(2);
+            byte[] data = buffer.Read(DataFrame.HEADER_MINBYTES);
 
             if ((data[0] & 0x70) != 0)
             {

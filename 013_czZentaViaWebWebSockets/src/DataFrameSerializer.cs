@@ -74,7 +74,7 @@ namespace cz.ZentaVia.Web.WebSockets
             int payloadSize = frame.Payload == null ? 0 : frame.Payload.Length;
             if (payloadSize <= 0) return;
 
-            int offset = 2;//minimum header size
+            int offset = DataFrame.HEADER_MINBYTES;
             if (payloadSize > PAYLOAD_SIZELIMIT_0) offset += 2;
             if (payloadSize > PAYLOAD_SIZELIMIT_1) offset += 6;
 
