@@ -11,7 +11,7 @@ using cz.GarviZo.Error.Core.Tools;
 namespace Examples
 {
     /// <summary>
-    /// Reports an exception (ER1) and resends saved reports (ER3).
+    /// Reports an exception and resends saved reports.
     /// ErrorCore &lt;folder&gt;: the report is written to the folder as text (FileSystemConnector).
     /// ErrorCore &lt;folder&gt; &lt;collector url&gt; &lt;license token&gt; [smtp port]: the report goes to the error
     /// collector; a refused one is saved to the folder (binary) or, with an SMTP port and only if saving

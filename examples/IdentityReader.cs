@@ -5,8 +5,8 @@ using cz.ZentaVia.Components.PassportHIDReader;
 namespace Examples
 {
     /// <summary>
-    /// Parses what a passport reader sends (ID1): IdentityReader &lt;file&gt; parses the raw text in the
-    /// file (lines separated by CR); without a file it waits for the reader (ID2), whose stand-in sends the
+    /// Parses what a passport reader sends: IdentityReader &lt;file&gt; parses the raw text in the
+    /// file (lines separated by CR); without a file it waits for the reader, whose stand-in sends the
     /// file named by DESKO_HIDAPI_INPUT.
     /// </summary>
     public static class IdentityReader

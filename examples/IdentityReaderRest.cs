@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 namespace Examples
 {
     /// <summary>
-    /// Reads a scanner's JSON answer (ID3): IdentityReaderRest &lt;file.json&gt; [date format] prints the
+    /// Reads a scanner's JSON answer: IdentityReaderRest &lt;file.json&gt; [date format] prints the
     /// document type and the processed fields; dates are shown in the given format (default dd.MM.yyyy).
     /// </summary>
     public static class IdentityReaderRest

@@ -2,7 +2,7 @@
 <%@ Import Namespace="System.Data" %>
 <%@ Import Namespace="System.Collections.Generic" %>
 <%@ Import Namespace="cz.ZentaVia.Core" %>
-<%-- WB4: data controls with data made by the page: 001 CurrencyLabel/CurrencyField/CurrencyColumn (015 Util
+<%-- Data controls with data made by the page: 001 CurrencyLabel/CurrencyField/CurrencyColumn (015 Util
      money formatting), cssDataGrid with BoundColumnDef/BoundColumnDefVal/ExtendedBoundColumn, lngGridView,
      012 DynamicGridView with its Dynamic*Field columns (a column mask picked by check boxes), the Ellipsis
      columns and labels, GroupDropDownList (ItemGroup<IDNameBag>), htDropDownList, KeyRepeater. --%>

@@ -1,7 +1,7 @@
 <%@ Page Language="C#" ContentType="application/atom+xml" %>
 <%@ Import Namespace="cz.ZentaVia.Web.RSS" %>
 <script runat="server">
-    // WB9: an Atom feed written by RssXmlGenerator, one entry for each VAT rate valid today
+    // An Atom feed written by RssXmlGenerator, one entry for each VAT rate valid today
     protected override void Render(HtmlTextWriter writer)
     {
         string self = Request.Url.GetLeftPart(UriPartial.Path);

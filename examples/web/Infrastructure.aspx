@@ -4,7 +4,7 @@
 <%@ Import Namespace="cz.ZentaVia.Web" %>
 <%@ Import Namespace="cz.ZentaVia.Web.AspNet" %>
 <%@ Import Namespace="cz.ZentaVia.Web.Controls" %>
-<%-- WB7: page infrastructure. Infrastructure.aspx?hotel=N on ParentPageBase: a postback must come back with
+<%-- Page infrastructure. Infrastructure.aspx?hotel=N on ParentPageBase: a postback must come back with
      the query string it was rendered with (else PostBackQueryStringMismatchException), the anonymous
      postback container, session-tokenized data, client form validation (markup in a field stops the
      submit), view state kept on the server (ISessionViewStateEnabled, configured in Global.asax), the

@@ -5,7 +5,7 @@
 <%@ Import Namespace="cz.belletix.util" %>
 <%@ Import Namespace="cz.ZentaVia.Web.AspNet" %>
 <%@ Import Namespace="cz.ZentaVia.Web.Controls" %>
-<%-- WB6: input controls. Inputs.aspx?mode=edit (default), view (IFormPage read-only) or print (IPrintablePage):
+<%-- Input controls. Inputs.aspx?mode=edit (default), view (IFormPage read-only) or print (IPrintablePage):
      001 Calendar and the Form* controls, 012 CalendarSingleDay/CalendarMultiDay/CalendarRange (flatpickr),
      AjaxSearch against Search.ashx, ColorPicker, PasswordValidator, ClickOnceButton, 001 TextBox, QRCode and
      ToolTip. "Save" posts the form back and lists what the server got. --%>

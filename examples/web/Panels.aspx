@@ -1,5 +1,5 @@
 <%@ Page Language="C#" %>
-<%-- WB5: panels and tabs of 001 (TabView/TabPanel, FramePanel, MenuFramePanel, PageMenuPanel, PopOutPanel)
+<%-- Panels and tabs of 001 (TabView/TabPanel, FramePanel, MenuFramePanel, PageMenuPanel, PopOutPanel)
      and 012 (CollapsePanel, InfoPanel). A tab click posts back and switches the view; the panels keep
      their collapsed state across postbacks, which the info panel reports. --%>
 <script runat="server">

@@ -2,7 +2,7 @@
 <%@ Import Namespace="cz.ZentaVia.Web" %>
 <%@ Import Namespace="cz.ZentaVia.Web.AspNet" %>
 <%@ Import Namespace="cz.ZentaVia.Web.Controls" %>
-<%-- WB7: a ContextPage opened in the context window of Infrastructure.aspx (RoomEdit.aspx?id=N): the room
+<%-- A ContextPage opened in the context window of Infrastructure.aspx (RoomEdit.aspx?id=N): the room
      name is kept as tokenized session data of this page; Save closes the window and calls the opening
      page's callback with the new name. --%>
 <script runat="server">

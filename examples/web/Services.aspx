@@ -6,7 +6,7 @@
 <%@ Import Namespace="cz.ZentaVia.Web.DataBags" %>
 <%@ Import Namespace="cz.ZentaVia.Components.Accountancy" %>
 <script runat="server">
-    // WB9: APIClientBase asking this app's JSON endpoint VatRates.ashx, and the users remembered
+    // APIClientBase asking this app's JSON endpoint VatRates.ashx, and the users remembered
     // in a login cookie by LoginCookieSerializer
     private const string LoginCookieName = "loginUsers";
 

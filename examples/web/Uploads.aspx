@@ -3,7 +3,7 @@
 <%@ Import Namespace="cz.ZentaVia.Web.Uploads" %>
 <%@ Import Namespace="cz.ZentaVia.Components.Graphics" %>
 <script runat="server">
-    // WB8: a file saved as posted or encrypted after FileUploadValidator's check (App_Data/upload),
+    // A file saved as posted or encrypted after FileUploadValidator's check (App_Data/upload),
     // and an image saved by ImageFactory as the types of group 1 of web.config (upload/img)
     private static readonly string[] AllowedExtensions = { ".txt", ".pdf", ".png", ".jpg" };
     private const long MaxFileSize = 102400;

@@ -2,7 +2,7 @@
 <%@ Import Namespace="System.Globalization" %>
 <%@ Import Namespace="cz.ZentaVia.Components.Accountancy" %>
 <script runat="server">
-    // CM1: the VAT rates valid on a date, from the XML storage that web.config names (App_Data/VatCharges.xml)
+    // The VAT rates valid on a date, from the XML storage that web.config names (App_Data/VatCharges.xml)
     protected string SelectedDate;
 
     protected override void OnLoad(EventArgs e)

@@ -7,7 +7,7 @@ using Newtonsoft.Json;
 using cz.ZentaVia.Components.Accountancy;
 
 /// <summary>
-/// WB9: small JSON endpoint for APIClientBase (Services.aspx): the VAT rates valid on a date, asked
+/// Small JSON endpoint for APIClientBase (Services.aspx): the VAT rates valid on a date, asked
 /// for by GET ?date=yyyy-MM-dd or by POST of {"Date":"yyyy-MM-dd"}
 /// </summary>
 public class VatRatesHandler : IHttpHandler

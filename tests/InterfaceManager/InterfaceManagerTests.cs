@@ -8,7 +8,7 @@ using Xunit;
 namespace Backend.Tests
 {
     /// <summary>
-    /// IM1 and IM5: the Interface Manager program started from its folder under an X display.
+    /// The Interface Manager program started from its folder under an X display.
     /// </summary>
     public class InterfaceManagerTests
     {

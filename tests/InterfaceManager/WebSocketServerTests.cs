@@ -14,7 +14,7 @@ using Xunit;
 namespace Backend.Tests
 {
     /// <summary>
-    /// WS1: the 013 WebSocketServer against a raw RFC 6455 client over TCP.
+    /// The 013 WebSocketServer against a raw RFC 6455 client over TCP.
     /// </summary>
     public class WebSocketServerTests : IDisposable
     {

@@ -48,7 +48,7 @@ namespace Backend.Tests
     }
 
     /// <summary>
-    /// IM2, IM3, IM6: lock requests from a WebSocket client through LockServer and the lock module to the encoder stand-in.
+    /// Lock requests from a WebSocket client through LockServer and the lock module to the encoder stand-in.
     /// </summary>
     public class LockServerTests : IClassFixture<EncoderStandIns>
     {

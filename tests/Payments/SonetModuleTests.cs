@@ -11,7 +11,7 @@ using Xunit;
 namespace Backend.Tests
 {
     /// <summary>
-    /// IM4: payments sent over a WebSocket to SonetModule, paid by TerminalProxy through the hcterm stand-in.
+    /// Payments sent over a WebSocket to SonetModule, paid by TerminalProxy through the hcterm stand-in.
     /// </summary>
     [Collection("First")]
     public class SonetModuleTests

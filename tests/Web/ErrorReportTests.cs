@@ -8,7 +8,7 @@ using Xunit;
 namespace Backend.Tests.Web
 {
     /// <summary>
-    /// WB1 and ER2: an unhandled exception of examples/web/Fail.aspx, reported by the error modules of
+    /// An unhandled exception of examples/web/Fail.aspx, reported by the error modules of
     /// its web.config (001 ErrorMailer and 012 ErrorModule mail to 127.0.0.1:25, 002 ErrorHttpModule
     /// saves a report under App_Data/errors and redirects).
     /// </summary>

@@ -3,7 +3,7 @@ using Xunit;
 namespace Backend.Tests.Web
 {
     /// <summary>
-    /// WB3: examples/web/Localized.aspx localized from lng/*.xml by LocalizationLibrary,
+    /// examples/web/Localized.aspx localized from lng/*.xml by LocalizationLibrary,
     /// RequestLocalizationContext and 001's Localizator.
     /// </summary>
     [Collection("WebHost")]

@@ -3,7 +3,7 @@ using Xunit;
 namespace Backend.Tests.Web
 {
     /// <summary>
-    /// WB2: 001 httpsForwarder and UrlRewriter, 001 Form with 012's control adapters
+    /// 001 httpsForwarder and UrlRewriter, 001 Form with 012's control adapters
     /// (examples/web/App_Browsers) as the pages render them.
     /// </summary>
     [Collection("WebHost")]

@@ -4,7 +4,7 @@ using Xunit;
 namespace Backend.Tests.WebControls
 {
     /// <summary>
-    /// WB4: examples/web/Data.aspx, the data controls bound to the page's reservations.
+    /// examples/web/Data.aspx, the data controls bound to the page's reservations.
     /// </summary>
     [Collection("WebHost")]
     public class DataControlsTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace Backend.Tests.WebControls
 {
     /// <summary>
-    /// WB6: examples/web/Inputs.aspx, the input controls in edit, read-only and print mode.
+    /// examples/web/Inputs.aspx, the input controls in edit, read-only and print mode.
     /// </summary>
     [Collection("WebHost")]
     public class InputControlsTests

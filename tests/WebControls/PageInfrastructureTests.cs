@@ -4,7 +4,7 @@ using Xunit;
 namespace Backend.Tests.WebControls
 {
     /// <summary>
-    /// WB7: examples/web/Infrastructure.aspx on ParentPageBase and Site.master, and RoomEdit.aspx, a
+    /// examples/web/Infrastructure.aspx on ParentPageBase and Site.master, and RoomEdit.aspx, a
     /// ContextPage on Context.master.
     /// </summary>
     [Collection("WebHost")]

@@ -4,7 +4,7 @@ using Xunit;
 namespace Backend.Tests.WebControls
 {
     /// <summary>
-    /// WB5: examples/web/Panels.aspx, a tab click and the panels' collapsed state posted back.
+    /// examples/web/Panels.aspx, a tab click and the panels' collapsed state posted back.
     /// </summary>
     [Collection("WebHost")]
     public class PanelsTests
