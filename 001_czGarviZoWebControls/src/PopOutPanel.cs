@@ -101,7 +101,7 @@ namespace cz.GarviZo.WebControls
 
     [System.ComponentModel.Category("Appearance"),
     System.ComponentModel.Description("Z-index of div"),
-    System.ComponentModel.DefaultValue((int)9999)]
+    System.ComponentModel.DefaultValue(9999)]
     public int ZIndex
     {
       get { return _zIndex; }
@@ -113,7 +113,7 @@ namespace cz.GarviZo.WebControls
     /// </summary>
     [System.ComponentModel.Category("Pop-out"),
     System.ComponentModel.Description("Absolute x-offset of top-left panel's corner"),
-    System.ComponentModel.DefaultValue((int)0)]
+    System.ComponentModel.DefaultValue(0)]
     public int OffsetX
     {
       get { return _offsetX; }
@@ -125,7 +125,7 @@ namespace cz.GarviZo.WebControls
     /// </summary>
     [System.ComponentModel.Category("Pop-out"),
     System.ComponentModel.Description("Absolute y-offset of top-left panel's corner"),
-    System.ComponentModel.DefaultValue((int)0)]
+    System.ComponentModel.DefaultValue(0)]
     public int OffsetY
     {
       get { return _offsetY; }

@@ -5,13 +5,13 @@ namespace cz.GarviZo.Interfaces.Core
   {
     protected override ConfigurationElement CreateNewElement()
     {
-      return (ConfigurationElement) new InterfaceElement();
+      return new InterfaceElement();
     }
 
     protected override object GetElementKey(ConfigurationElement element)
     {
       // Entries are keyed by instance number, so two entries with the same number clash.
-      return (object) ((InterfaceElement) element).currentInstanceOrd;
+      return ((InterfaceElement) element).currentInstanceOrd;
     }
 
     public InterfaceElement this[int index]
