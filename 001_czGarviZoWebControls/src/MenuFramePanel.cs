@@ -356,8 +356,7 @@ namespace cz.GarviZo.WebControls
         protected override object SaveControlState()
         {
             // The order here must match the indexes read back in LoadControlState.
-            Boolean[] c = new Boolean[] { _collapsable, _collapsed, _autoPostBack };
-            return c;
+            return new Boolean[] { _collapsable, _collapsed, _autoPostBack };
         }
 
         /// <summary>

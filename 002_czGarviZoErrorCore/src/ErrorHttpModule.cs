@@ -166,8 +166,7 @@ namespace cz.GarviZo.Error.Core
 
             try
             {
-                var result = HttpRequestValidationExceptionHandler.Invoke(context, ex);
-                return result;
+                return HttpRequestValidationExceptionHandler.Invoke(context, ex);
             }
             catch
             {

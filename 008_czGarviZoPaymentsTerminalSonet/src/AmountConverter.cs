@@ -15,8 +15,6 @@ internal static class AmountConverter
 		// and is sent as the ASCII digits "1234".
 		decimal decValue = decimal.Floor(amount * 100);
 		string strAmount = decValue.ToString();
-		byte[] asciiBytes = Encoding.ASCII.GetBytes(strAmount);
-
-		return asciiBytes;
+		return Encoding.ASCII.GetBytes(strAmount);
 	}
 }

@@ -75,8 +75,7 @@ namespace cz.ZentaVia.Web
 
       try
       {
-        var color = System.Drawing.ColorTranslator.FromHtml(input);
-        return color;
+        return System.Drawing.ColorTranslator.FromHtml(input);
       }
       catch (Exception ex)
       {
@@ -106,8 +105,7 @@ namespace cz.ZentaVia.Web
       }
       else
       {
-        var result = System.Drawing.Color.FromName(input);        
-        return result;
+        return System.Drawing.Color.FromName(input);
       }
     }    
 

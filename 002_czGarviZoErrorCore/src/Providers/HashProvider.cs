@@ -60,8 +60,7 @@ namespace cz.GarviZo.Error.Core.Providers {
                         _md5.TransformBlock(_bytesF, 0, _bytesF.Length, _bytesF, 0);
                   }
                   _md5.TransformFinalBlock(new byte[0], 0, 0);
-                  var _bytes = _md5.Hash;
-                  return _bytes;
+                  return _md5.Hash;
             }
       }
    }

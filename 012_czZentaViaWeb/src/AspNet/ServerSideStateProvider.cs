@@ -385,8 +385,7 @@ namespace cz.ZentaVia.Web.AspNet
                     formatter.Serialize(writer, viewstate);
                 }
 
-                var compressed = ms.ToArray();
-                return compressed;
+                return ms.ToArray();
             }
         }
 

@@ -15,11 +15,7 @@ namespace cz.ZentaVia.Web.Components
         /// <returns>Serializovany uzivatel</returns>
         public static string DeserializeUser(CookieUser user)
         {
-            string UserName = user.UserName;
-            string FriendlyName = user.FriendlyName;
-            string AvatarName = user.AvatarName;
-
-            return $"{UserName}|{FriendlyName}|{AvatarName}";
+            return $"{user.UserName}|{user.FriendlyName}|{user.AvatarName}";
         }
 
         /// <summary>

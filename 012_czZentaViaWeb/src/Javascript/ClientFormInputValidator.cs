@@ -15,8 +15,7 @@ namespace cz.ZentaVia.Web.Javascript {
 		}
 
 		private static string GetJavascript(string errorMessage) {
-			string js = "if(!im_ClientFormInputValidate('" + HttpUtility.JavaScriptStringEncode(errorMessage) + "')) return false;";
-			return js;
+			return "if(!im_ClientFormInputValidate('" + HttpUtility.JavaScriptStringEncode(errorMessage) + "')) return false;";
 		}
 
 	}
