@@ -53,7 +53,7 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
                 return null;
 
             var usedTaxes = getCharges(charge);
-            var str = new List<TaxValueBag>();
+            var taxValues = new List<TaxValueBag>();
 
             decimal position = baseValue;
 
@@ -73,7 +73,7 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
 
                 position += taxStructure.Value;
 
-                str.Add(taxStructure);
+                taxValues.Add(taxStructure);
             }
 
             foreach (var taxChargeBag in usedTaxes.Where(x => x.IsTax))
@@ -90,10 +90,10 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
                                                 IsTax = taxChargeBag.IsTax
                                                     };
 
-                str.Add(taxStructure);
+                taxValues.Add(taxStructure);
             }
 
-            return str.ToArray();
+            return taxValues.ToArray();
         }
     }
 }
