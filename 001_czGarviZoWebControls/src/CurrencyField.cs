@@ -29,8 +29,8 @@ namespace cz.GarviZo.WebControls
             {
                 // Null and empty count as equal, so setting null over an unset value raises no
                 // change event.
-                string old = value ?? String.Empty;
-                if (old != CurrencyCodeField)
+                string newValue = value ?? String.Empty;
+                if (newValue != CurrencyCodeField)
                 {
                     ViewState["cfield"] = value;
                     OnFieldChanged();
@@ -47,8 +47,8 @@ namespace cz.GarviZo.WebControls
             }
             set
             {
-                string old = value ?? String.Empty;
-                if (old != CurrencyCode)
+                string newValue = value ?? String.Empty;
+                if (newValue != CurrencyCode)
                 {
                     ViewState["ccode"] = value;
                     OnFieldChanged();
@@ -83,8 +83,8 @@ namespace cz.GarviZo.WebControls
             }
             set
             {
-                string old = value ?? String.Empty;
-                if (old != EmptyDataText)
+                string newValue = value ?? String.Empty;
+                if (newValue != EmptyDataText)
                 {
                     ViewState["etext"] = value;
                     OnFieldChanged();
@@ -100,8 +100,8 @@ namespace cz.GarviZo.WebControls
             }
             set
             {
-                string old = value ?? String.Empty;
-                if (old != NegativeCssClass)
+                string newValue = value ?? String.Empty;
+                if (newValue != NegativeCssClass)
                 {
                     ViewState["cssneg"] = value;
                     OnFieldChanged();
@@ -117,8 +117,8 @@ namespace cz.GarviZo.WebControls
             }
             set
             {
-                string old = value ?? String.Empty;
-                if (old != ZeroCssClass)
+                string newValue = value ?? String.Empty;
+                if (newValue != ZeroCssClass)
                 {
                     ViewState["css0"] = value;
                     OnFieldChanged();
@@ -134,8 +134,8 @@ namespace cz.GarviZo.WebControls
             }
             set
             {
-                string old = value ?? String.Empty;
-                if (old != PositiveCssClass)
+                string newValue = value ?? String.Empty;
+                if (newValue != PositiveCssClass)
                 {
                     ViewState["csspos"] = value;
                     OnFieldChanged();
