@@ -90,15 +90,15 @@ namespace cz.ZentaVia.Components.PassportHIDReader.Parsers
             // first "^".
             _pci.IDNumber = _lines[0].Substring(3, firstLineSeparator - 3);
 
-            var secondLineSeparatorIndex = _lines[0].IndexOf("/");
+            var nameSeparatorIndex = _lines[0].IndexOf("/");
             // The first name ends at the first space after "/", or at the next "^" when no space
             // comes before it.
-            var nameEnd = _lines[0].IndexOf('^', secondLineSeparatorIndex + 1);
+            var nameEnd = _lines[0].IndexOf('^', nameSeparatorIndex + 1);
             if (nameEnd < 0) nameEnd = _lines[0].Length;
-            var n1 = _lines[0].IndexOf(' ', secondLineSeparatorIndex + 1, nameEnd - secondLineSeparatorIndex - 1);
-            if (n1 < 0) n1 = nameEnd;
-            _pci.LastName = _lines[0].Substring(firstLineSeparator + 1, secondLineSeparatorIndex - firstLineSeparator - 1);
-            _pci.FirstName = _lines[0].Substring(secondLineSeparatorIndex + 1, n1 - secondLineSeparatorIndex - 1);
+            var firstNameEnd = _lines[0].IndexOf(' ', nameSeparatorIndex + 1, nameEnd - nameSeparatorIndex - 1);
+            if (firstNameEnd < 0) firstNameEnd = nameEnd;
+            _pci.LastName = _lines[0].Substring(firstLineSeparator + 1, nameSeparatorIndex - firstLineSeparator - 1);
+            _pci.FirstName = _lines[0].Substring(nameSeparatorIndex + 1, firstNameEnd - nameSeparatorIndex - 1);
 
             var secondLineSeparator = _lines[0].LastIndexOf('^');
             // Expiry is the four characters after the last "^", read as yyMM; "2712" becomes 1
