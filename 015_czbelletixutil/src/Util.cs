@@ -523,16 +523,16 @@ namespace cz.belletix.util
 		/// </summary>
 		public static DataTable dtDistinct(DataTable myData, string Distinct, bool caseSensitive) 
 		{
-			DataTable tempData = new DataTable("tmpTable"); string[] rows = Distinct.Split(',');
+			DataTable tempData = new DataTable("tmpTable"); string[] columnNames = Distinct.Split(',');
 
 			if (Distinct.Trim() != "") 
 			{
 				// vytvorim pomocnou dt
-				foreach(string row in rows) 
+				foreach(string columnName in columnNames) 
 				{
-					if (row.Trim() != "") 
+					if (columnName.Trim() != "") 
 					{
-						tempData.Columns.Add(row.Trim());
+						tempData.Columns.Add(columnName.Trim());
 					}
 				}
 			}
