@@ -233,7 +233,7 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
             if (charge != 31.8M)
                 throw new ApplicationException("Bad charge for special combo:"+charge);
 
-            var str = new List<TaxValueBag>();
+            var taxValues = new List<TaxValueBag>();
 
             var serviceChargeP = 10M;
             var TDL = 1M;
@@ -243,7 +243,7 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
             // Amounts are rounded to 4 places away from zero; for a base of 100 the service charge
             // is 10.
             var serviceChargeValue = Math.Round(baseValue*(serviceChargeP/100), 4, MidpointRounding.AwayFromZero);
-            str.Add(new TaxValueBag()
+            taxValues.Add(new TaxValueBag()
                         {
                             Base = baseValue,
                             Charge = serviceChargeP,
@@ -256,7 +256,7 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
 
             // VAT is charged on base plus service charge, e.g. (100 + 10) * 18% = 19.8, while TDL
             // and UCT use the bare base.
-            str.Add(new TaxValueBag()
+            taxValues.Add(new TaxValueBag()
                         {
                             Base = (baseValue +serviceChargeValue ),
                             Charge = vat,
@@ -267,7 +267,7 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
                         });
 
 
-            str.Add(new TaxValueBag()
+            taxValues.Add(new TaxValueBag()
                         {
                             Base = baseValue,
                             Charge = TDL,
@@ -278,7 +278,7 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
                         });
 
 
-            str.Add(new TaxValueBag()
+            taxValues.Add(new TaxValueBag()
                         {
                             Base = baseValue,
                             Charge = ucv,
@@ -287,7 +287,7 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
                             Name = "UCT",
                             Value = Math.Round(baseValue * (ucv / 100), 4, MidpointRounding.AwayFromZero)
                         });
-            return str.ToArray();
+            return taxValues.ToArray();
         }
 
         /// <summary>
@@ -306,7 +306,7 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
                 return getTaxStructureSpecialComboFromBase(charge, baseValue);
 
             var usedTaxes = getCharges(charge);
-            var str = new List<TaxValueBag>();
+            var taxValues = new List<TaxValueBag>();
 
             // Position accumulates each charge so later charges can be levied on earlier ones.
             decimal position = baseValue;
@@ -325,7 +325,7 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
                                                 IsTax = taxChargeBag.IsTax,
                                                 Value = taxValue
                                                     };
-                str.Add(taxStructure);
+                taxValues.Add(taxStructure);
                 position += taxValue;
             }
 
@@ -346,7 +346,7 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
                     Value = taxValue
                 };
                 position += taxValue;
-                str.Add(taxStructure);
+                taxValues.Add(taxStructure);
             }
 
 
@@ -356,7 +356,7 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
             var vaTax = usedTaxes.FirstOrDefault(x => ((x.Charge == 8) || (x.Charge == 12) || (x.Charge == 15) || (x.Charge == 18)));
 
             if (vaTax == null)
-                return str.ToArray();
+                return taxValues.ToArray();
 
             // With 10% service, 2.5% SSCL and 18% VAT on 100: (110 + 2.75) * 18% = 20.295.
             var vaValue = Math.Round(position * (vaTax.Charge / 100), 4, MidpointRounding.AwayFromZero);
@@ -371,8 +371,8 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
                 Value = vaValue
             };
 
-            str.Add(vaStructure);
-            return str.ToArray();
+            taxValues.Add(vaStructure);
+            return taxValues.ToArray();
 
 
         }
