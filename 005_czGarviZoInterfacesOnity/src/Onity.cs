@@ -452,10 +452,10 @@ namespace cz.GarviZo.Interfaces.Onity
 
             byte[] message = new byte[client.ReceiveBufferSize];
 
-            int line = 0;
+            int bytesRead = 0;
             try
             {
-                line = stream.Read(message, 0, message.Length);
+                bytesRead = stream.Read(message, 0, message.Length);
 
             }
             catch (System.IO.IOException)
@@ -469,16 +469,16 @@ namespace cz.GarviZo.Interfaces.Onity
                 throw new System.ApplicationException("Nelze získát odpověď ze serveru.", ex);
             }
 
-            if (line == 0)
+            if (bytesRead == 0)
             {
                 return null;
             }
             // Trims the buffer to the number of bytes actually read, so callers can rely on
             // Length.
-            if (line < message.Length)
+            if (bytesRead < message.Length)
             {
-                byte[] tmp = new byte[line];
-                Array.Copy(message, tmp, line);
+                byte[] tmp = new byte[bytesRead];
+                Array.Copy(message, tmp, bytesRead);
                 message = tmp;
             }
 
