@@ -185,7 +185,7 @@ namespace cz.GarviZo.Interfaces
 
             foreach (LockSystemElement element in section.LockSystems.Modules)
             {
-                ILockModule lockModule = (ILockModule)ModuleFactory.CreateInstance<ILockModule>(element.ClassName);
+                ILockModule lockModule = ModuleFactory.CreateInstance<ILockModule>(element.ClassName);
                 if (lockModule == null)
                 {
                     throw new ModuleInitializationException(element.ClassName, "Unable to initialize LockModule: " + element.ClassName);
