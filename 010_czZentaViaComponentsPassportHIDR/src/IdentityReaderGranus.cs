@@ -178,13 +178,11 @@ namespace cz.ZentaVia.Components.PassportHIDReader
             // default set.
             if (publishCountryCode == "KYA")
             {
-                ParserFactory factory = new ParserFactory(AvailableParsersHelper.GetAvailableKenyaParsers());
-                return factory;
+                return new ParserFactory(AvailableParsersHelper.GetAvailableKenyaParsers());
             }
             else
             {
-                ParserFactory factory = new ParserFactory(AvailableParsersHelper.GetAvailableParsers());
-                return factory;
+                return new ParserFactory(AvailableParsersHelper.GetAvailableParsers());
             }
         }
 
