@@ -194,21 +194,21 @@ namespace cz.ZentaVia.Web.Controls
             if (string.IsNullOrEmpty(callback) || string.Equals(callback, "null", StringComparison.OrdinalIgnoreCase)) return string.Empty;
             string jsData = data == null ? string.Empty : data is string ? "\"" + System.Web.HttpUtility.JavaScriptStringEncode((string)data) + "\"" : data.ToString();                           
 
-            int arglsp = callback.IndexOf(')');
+            int closeParenIndex = callback.IndexOf(')');
 
             // prazdne callback = funkce; pridame parametry
-            if  (arglsp <= 0)
+            if  (closeParenIndex <= 0)
             {
                 callback = callback + "(" + jsData + ")";
             }
             else if (jsData.Length > 0)
             {
-                int bbrace = callback.IndexOf('(');
+                int openParenIndex = callback.IndexOf('(');
 
                 //je to prázdne
-                if (bbrace + 1 == arglsp) callback = callback.Insert(bbrace + 1, jsData);
+                if (openParenIndex + 1 == closeParenIndex) callback = callback.Insert(openParenIndex + 1, jsData);
                 //doplnenie
-                else callback = callback.Insert(arglsp, ", " + jsData);
+                else callback = callback.Insert(closeParenIndex, ", " + jsData);
 
             }
                                   
