@@ -229,19 +229,9 @@ namespace cz.GarviZo.WebControls
       }
       else
       {
-        // clear all child scripts as well
-        string clrScript = FormPersister.ScriptName;
-        // Keys are copied first because the dictionary cannot change while enumerated.
-        foreach (string key in new List<string>(script.Keys))
-        {
-          // Only this page's key and its "path#..." contexts match; another page whose path
-          // begins with this one, e.g. "/rooms" for "/room", is kept.
-          if (key == clrScript || key.StartsWith(clrScript + '#'))
-          {
-            script[key].Clear();
-            script.Remove(key);
-          }
-        }
+        // clear all child scripts as well: this page's key and its "path#..." contexts, as
+        // ClearData(null, null) does; another page whose path begins with this one is kept.
+        ClearData(null, null);
       }
     }
 
