@@ -13,6 +13,19 @@ namespace cz.GarviZo.Error.Core.Tools
     public static class ErrorFileSaver
     {
         /// <summary>
+        /// Maps an app-relative path ("~/logs/a.txt") into the application's folder (the web
+        /// application's, else the base directory); any other path is returned as it is.
+        /// </summary>
+        internal static string MapAppRelativePath(string path)
+        {
+            string[] parts = path.Split(new char[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar });
+            if (parts[0] != "~")
+                return path;
+            string appFolder = string.IsNullOrEmpty(HttpRuntime.AppDomainAppVirtualPath) ? AppDomain.CurrentDomain.BaseDirectory : HttpRuntime.AppDomainAppPath;
+            return Path.Combine(appFolder, string.Join(Path.DirectorySeparatorChar.ToString(), parts.Skip(1).ToArray()));
+        }
+
+        /// <summary>
         /// Returns silently when the report has no context.
         /// </summary>
         public static void SaveError(ErrorBag errorBag, eErrorFormat printFormat, string pathRoot, string pathFormat)
@@ -26,28 +39,11 @@ namespace cz.GarviZo.Error.Core.Tools
             IDataContext dc = errorBag.Detail.Context;
                         
             // parsing format do full path path
-            string filePath = string.Format(pathFormat, errorBag.ProductType, errorBag.IDClusterNode, errorBag.AppType, errorBag.Detail.IDClusterClientApp, errorBag.Created, Guid.NewGuid());
-            string[] tmp = filePath.Split(new char[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar });
+            string filePath = MapAppRelativePath(string.Format(pathFormat, errorBag.ProductType, errorBag.IDClusterNode, errorBag.AppType, errorBag.Detail.IDClusterClientApp, errorBag.Created, Guid.NewGuid()));
             string dirPath = Path.GetDirectoryName(filePath);
             
             // create directory tree
-            if (tmp[0] == "~")
-            {
-                if (!string.IsNullOrEmpty(HttpRuntime.AppDomainAppVirtualPath))
-                {                    
-                    dirPath = Directory.CreateDirectory(Path.Combine(HttpRuntime.AppDomainAppPath, string.Join(Path.DirectorySeparatorChar.ToString(), tmp.Skip(1).Take(tmp.Count() - 2).ToArray()))).FullName;
-                }
-                else
-                {
-                    // This drops the "~" and the file name, so "~/logs/a.txt" becomes "logs" under the base directory.
-                    dirPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, string.Join(Path.DirectorySeparatorChar.ToString(), tmp.Skip(1).Take(tmp.Count() - 2).ToArray()));
-                    Directory.CreateDirectory(dirPath);
-                }
-            }
-            else
-            {
-                Directory.CreateDirectory(dirPath);
-            }
+            Directory.CreateDirectory(dirPath);
 
 
             // Up to ten suffixes _0 to _9 are tried; if all of them exist, the report is silently

@@ -48,13 +48,8 @@ namespace cz.GarviZo.Error.Core.Tools
                         continue;
                     }
 
-                    // An app-relative root ("~/errors") is saved by ErrorFileSaver under the application folder.
-                    string root = fsHandler.PathRoot;
-                    if (root.Split(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar)[0] == "~")
-                    {
-                        root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, root.Substring(1).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
-                    }
-                    var dirInfo = new DirectoryInfo(root);
+                    // An app-relative root ("~/errors") is where ErrorFileSaver saves it, in the application folder.
+                    var dirInfo = new DirectoryInfo(ErrorFileSaver.MapAppRelativePath(fsHandler.PathRoot));
                     if (string.IsNullOrEmpty(HttpRuntime.AppDomainAppVirtualPath))
                     {
                         totalCount += dirInfo.EnumerateFiles("*.errorbinary", SearchOption.AllDirectories).Count();
