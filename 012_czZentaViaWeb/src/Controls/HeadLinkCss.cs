@@ -79,14 +79,8 @@ namespace cz.ZentaVia.Web.Controls {
             // Outside the designer, a control inside the head writes its link here; elsewhere the
             // link reaches the page through the header controls instead.
             if (!DesignMode) {
-                if (_isInHeader && !string.IsNullOrEmpty(_cssUrl)) {
-                    string url = _cssUrl[0] == '~' ? Page.ResolveUrl(_cssUrl) : _cssUrl;
-                    string m = _media == eMedia.undefined ? "" : " media=\"" + _media.ToString() + "\"";
-                    string cssText = "<link rel=\"stylesheet\"" + m + " type=\"text/css\" href=\"" + url + "\" />";
-                    if (!string.IsNullOrEmpty(Browser))
-                        cssText = "<!--[if " + Browser + "]>\n" + cssText + "\n<![endif]-->\n";
-                    writer.Write(cssText);
-                }
+                if (_isInHeader && !string.IsNullOrEmpty(_cssUrl))
+                    writer.Write(getCssLinkText(_cssUrl[0] == '~' ? Page.ResolveUrl(_cssUrl) : _cssUrl, _media, Browser));
                 return;
             }
 
@@ -129,17 +123,20 @@ namespace cz.ZentaVia.Web.Controls {
             string styleID = getStyleIdentificator(cssUrl, media, browser);
             if (IsStyleRegistered(p, styleID)) return;
 
+            p.Header.Controls.Add(new LiteralControl(getCssLinkText(cssUrl, media, browser)));
+            SetStyleRegistered(p, styleID);
+        }
+
+
+        private static string getCssLinkText(string cssUrl, eMedia media, string browser) {
             string m = media == eMedia.undefined ? "" : " media=\"" + media.ToString() + "\"";
 
             string cssText = "<link rel=\"stylesheet\"" + m + " type=\"text/css\" href=\"" + cssUrl + "\" />";
             // When a browser condition is given, the link is wrapped in a conditional comment.
             if (!string.IsNullOrEmpty(browser))
                 cssText = "<!--[if " + browser + "]>\n" + cssText + "\n<![endif]-->\n";
-
-            p.Header.Controls.Add(new LiteralControl(cssText));
-            SetStyleRegistered(p, styleID);
+            return cssText;
         }
-
 
         private static bool IsStyleRegistered(Page p, string identificator) {
             return getRegisteredStylesContainer(p).Contains(identificator);
