@@ -57,7 +57,8 @@ namespace cz.belletix.util
             {
                 // All bits of a key must be set, so a combined enum member such as All = A|B matches
                 // only when both A and B are set, and then adds its own text next to A and B.
-                if ((_flag & Convert.ToInt64(enumVal)) != 0 && (_flag & Convert.ToInt64(enumVal)) == Convert.ToInt64(enumVal))
+                long keyBits = Convert.ToInt64(enumVal);
+                if (keyBits != 0 && (_flag & keyBits) == keyBits)
                 {
                     retVal += _dicTranslates[enumVal] + _separator;
                 }
