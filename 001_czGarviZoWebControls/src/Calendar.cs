@@ -593,8 +593,7 @@ namespace cz.GarviZo.WebControls
             // The input gets the "textbox" class. The control's own class goes on the wrapping
             // table and is restored afterwards.
             this.CssClass = "textbox";
-            DateTime parsed;
-            if ((HasValue && DateTime.TryParse(this.Text, out parsed)) || (!HasValue && !EmptyValueAllowed))
+            if ((HasValue && DateTime.TryParse(this.Text, out _)) || (!HasValue && !EmptyValueAllowed))
             {
                 DateTime d = Date;
                 // Out-of-range values are clamped only when a custom bound is set. A required but
