@@ -25,11 +25,13 @@ namespace cz.belletix.util
 
 		public static void Send (MailMessage message, string server, string username, string password) {
 			// The CDO configuration fields set authenticated sending on port 25; sendusing 2 sends
-			// over the network and smtpauthenticate 1 selects basic authentication.
+			// over the network, smtpauthenticate 1 selects basic authentication and smtpusessl
+			// encrypts the connection, so the username and password do not travel in clear text.
 			message.Fields["http://schemas.microsoft.com/cdo/configuration/smtpserver"] = server;
 			message.Fields["http://schemas.microsoft.com/cdo/configuration/smtpserverport"] = 25;
 			message.Fields["http://schemas.microsoft.com/cdo/configuration/sendusing"] = 2;
 			message.Fields["http://schemas.microsoft.com/cdo/configuration/smtpauthenticate"] = 1;
+			message.Fields["http://schemas.microsoft.com/cdo/configuration/smtpusessl"] = true;
 			message.Fields["http://schemas.microsoft.com/cdo/configuration/sendusername"] = username; 
 			message.Fields["http://schemas.microsoft.com/cdo/configuration/sendpassword"] = password;
 
