@@ -183,10 +183,15 @@ namespace cz.GarviZo.WebControls
                 {
                     return Enum.ToObject(type, 0);
                 }
+                else if (type.IsValueType)
+                {
+                    // Any other value type (bool, short, byte, ...) has its zero value as default.
+                    return Activator.CreateInstance(type);
+                }
                 else
                 {
-                    // Any type not listed makes the bind throw, even when the value itself would
-                    // display normally.
+                    // Any reference type not listed makes the bind throw, even when the value
+                    // itself would display normally.
                     throw new NotImplementedException(type.ToString());
                 }
 

@@ -20,9 +20,10 @@
         t.Columns.Add("Price", typeof(decimal));
         t.Columns.Add("Currency", typeof(string));
         t.Columns.Add("Deposit", typeof(decimal));
-        t.Rows.Add(1, "Alice Novak", "101", "Late arrival after midnight, please keep the key at the reception desk", 12500.5m, "CZK", 0m);
-        t.Rows.Add(2, "Bob Svoboda", null, "Vegetarian breakfast", 310m, "EUR", 100m);
-        t.Rows.Add(3, "Carol Dvorak", "204", null, -45.25m, "EUR", DBNull.Value);
+        t.Columns.Add("Paid", typeof(bool));
+        t.Rows.Add(1, "Alice Novak", "101", "Late arrival after midnight, please keep the key at the reception desk", 12500.5m, "CZK", 0m, true);
+        t.Rows.Add(2, "Bob Svoboda", null, "Vegetarian breakfast", 310m, "EUR", 100m, false);
+        t.Rows.Add(3, "Carol Dvorak", "204", null, -45.25m, "EUR", DBNull.Value, true);
         return t;
     }
 
@@ -113,6 +114,7 @@
         <zv:EllipsisBoundColumn DataField="Note" HeaderText="Note" MaxTextLength="20" />
         <gz:CurrencyColumn DataField="Price" CurrencyField="Currency" HeaderText="Price" NegativeCssClass="negative" PositiveCssClass="positive" ZeroCssClass="zero" />
         <gz:BoundColumnDefVal DataField="Deposit" HeaderText="Deposit" DefaultValue="0" DefaultValueText="none" DefaultClass="zero" />
+        <gz:BoundColumnDefVal DataField="Paid" HeaderText="Paid" DefaultValueText="not yet" />
       </Columns>
     </gz:cssDataGrid>
     <p>cssDataGrid with generated columns after a declared one, paging and a separator at the end:</p>

@@ -18,6 +18,7 @@ namespace Backend.Tests.WebControls
             // cssDataGrid: default text of BoundColumnDef, value text of BoundColumnDefVal, ellipsis, money classes
             Assert.Contains("<td>(not assigned)</td>", page);
             Assert.Contains("<td class=\"zero\">none</td>", page);
+            Assert.Contains("<td>not yet</td>", page);
             Assert.Contains("<td title=\"Late arrival after midnight, please keep the key at the reception desk\">Late arrival after \u2026</td>", page);
             Assert.Contains("class=\"negative\">-45", page);
             // cssDataGrid: generated columns follow the declared one; the separator goes before the bottom pager
