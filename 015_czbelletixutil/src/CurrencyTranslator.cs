@@ -409,11 +409,9 @@ namespace cz.belletix.util
             }
             else if (currCode.ToUpper().Equals("EUR"))
             {
-                // Columns 0–2 hold "euro" and 3–9 hold "euros", taken from the amount when it is
-                // under 10.
-                currencyName[0, 0] = "euro";
+                currencyName[0, 0] = "euros";
                 currencyName[0, 1] = "euro";
-                currencyName[0, 2] = "euro";
+                currencyName[0, 2] = "euros";
                 currencyName[0, 3] = "euros";
                 currencyName[0, 4] = "euros";
                 currencyName[0, 5] = "euros";
@@ -539,6 +537,10 @@ namespace cz.belletix.util
                 Amount = (-Amount);
             }
 
+            // Rounded to the minor unit first, so a fraction that rounds up to a full unit is
+            // carried into the whole amount (1.999 with 100 gives 2).
+            Amount = Math.Round(Amount * decimalMultiplier) / decimalMultiplier;
+
             // The cast truncates, and amounts above int.MaxValue overflow. Zero gives "0", which
             // ParseGroup turns into no words at all.
             string text = ((int)Amount).ToString();
@@ -552,9 +554,9 @@ namespace cz.belletix.util
                 int_val = 0;
             result = result + this.currencyName[0, int_val];
 
-            // The fraction is scaled and rounded, for example 12.34 with 100 gives 34. A fraction
-            // that rounds up to a full unit gives the multiplier itself, for example 100.
-            int decimal_placese = (int)Math.Round(Amount * decimalMultiplier - ((int)Amount * decimalMultiplier));
+            // The fraction is scaled and rounded, for example 12.34 with 100 gives 34. It is taken
+            // from the fraction alone, so a large multiplier does not overflow int.
+            int decimal_placese = (int)Math.Round((Amount - (int)Amount) * decimalMultiplier);
             if (decimal_placese > 0)
             {
                 // The minor-unit text is produced only when the fraction is above zero, so whole

@@ -33,6 +33,10 @@ namespace Backend.Tests.Util015
             Assert.Equal("jedenmiliónkorun", new CurrencyTranslator("CZK").GenerateText(1000000, 100));
             Assert.Equal("onemilliondollars", new CurrencyTranslator("USD", "en").GenerateText(1000000, 100));
             Assert.StartsWith("minus", new CurrencyTranslator("EUR", "en").GenerateText(-5.25, 100));
+            // a fraction that rounds up carries; the plural from two and from ten up; a large multiplier
+            Assert.Equal("twoeuros", new CurrencyTranslator("EUR", "en").GenerateText(1.999, 100));
+            Assert.Equal("twelveeuros", new CurrencyTranslator("EUR", "en").GenerateText(12, 100));
+            Assert.Equal("fiveeurosfivehundredmillioncents", new CurrencyTranslator("EUR", "en").GenerateText(5.5, 1000000000));
         }
 
         [Fact]
