@@ -22,6 +22,8 @@ namespace Backend.Tests.Util015
             // Sri Lanka's 8.51 is 7.5 and the 1.01 levy
             var sriLanka = TaxStructureProviderFactory.getTaxStructureProvider(eTaxStructureRegions.SriLanka);
             Assert.Equal(new[] { 7.5m, 1.01m }, sriLanka.getTaxSturctureFromBase(8.51m, 100m).Select(x => x.Value));
+            // 1% is the TDL alone, though UCT has the same rate
+            Assert.Equal(new[] { "TDL2" }, sriLanka.getTaxSturctureFromBase(1m, 100m).Select(x => x.ColName));
         }
 
         [Fact]

@@ -48,10 +48,10 @@ namespace cz.belletix.util.TaxStructureProviders.RegionProviders
                 return new[] { new TaxChargeBag() { Charge = 0 } };
 
             // A single catalogued rate wins before any combo check; 15 returns only VAT3 rather
-            // than a combo.
+            // than a combo, and 1 only its first entry TDL2, not UCT as well.
             if (_Taxes.Any(x => x.Charge == vatcharge))
             {
-                return _Taxes.Where(x => x.Charge == vatcharge).ToArray();
+                return new[] { _Taxes.First(x => x.Charge == vatcharge) };
             }
 
 
