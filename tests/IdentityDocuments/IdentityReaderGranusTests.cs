@@ -17,6 +17,7 @@ namespace Backend.Tests.IdentityDocuments
         [InlineData("IDCZE1234567897<<<<<<<<<<<<<<<\r8503121F3101152CZE<<<<<<<<<<<6\rNOVAKOVA<<JANA<<<<<<<<<<<<<<<<", eDocumentType.ID, "Novakova", "Jana", "123456789")]
         [InlineData("C<CZE987654321<<<<<<<<<<<<<<<<\r7001011M3203034CZE<<<<<<<<<<<<\rDVORAK<<PETR<<<<<<<<<<<<<<<<<<", eDocumentType.ID, "Dvorak", "Petr", "987654321")]
         [InlineData("IDKYA<<<<<<<<<<<<<<<<<<<<<<<<<\r8001011M2005055<<<12345678<<<<\rJOHN<PAUL<DOE<<<<<<<<<<<<<<<<<", eDocumentType.ID, "Doe", "John Paul", "12345678")]
+        [InlineData("IDKYA<<<<<<<<<<<<<<<<<<<<<<<<<\r8001011M2005055<<<12345678<<<<\rJOHN<PAUL<JAMES<DOE<<<<<<<<<<<", eDocumentType.ID, "James Doe", "John Paul", "12345678")]
         [InlineData(PaymentCardTrack1 + "\r!4111111111111111=27121011000000000000", eDocumentType.PaymentCard, "Novak", "Jan", "4111111111111111")]
         [InlineData("C\u0011B4111111111111111^NOVAK/JAN^27121011000000000000\r!4111111111111111=27121011000000000000", eDocumentType.PaymentCard, "Novak", "Jan", "4111111111111111")]
         public void ParseData_ReadsEachLayout(string rawData, eDocumentType documentType, string lastName, string firstName, string idNumber)

@@ -205,10 +205,10 @@ namespace cz.ZentaVia.Components.PassportHIDReader.Parsers
             var delimiter = _lines[2].IndexOf("<");
             _si.FirstName = _lines[2].Substring(0, delimiter).Trim('<').Replace("<", " ");
             _si.LastName = _lines[2].Substring(delimiter + 1).Trim('<').Replace("<", " ");
-            string[] CombinedFirstName = _si.LastName.Split(' ');
-            // When the surname has several words, the first is added to the first name and only
-            // the second is kept: "PAUL DOE" becomes first name "JOHN PAUL", surname "DOE". A
-            // third word is lost.
+            string[] CombinedFirstName = _si.LastName.Split(new[] { ' ' }, 2);
+            // When the surname has several words, the first is added to the first name and the
+            // rest is kept: "PAUL DOE" becomes first name "JOHN PAUL", surname "DOE", and
+            // "PAUL JAMES DOE" surname "JAMES DOE".
             if (CombinedFirstName.Length > 1)
             {
                 _si.FirstName = _si.FirstName + " " + CombinedFirstName[0];
