@@ -389,6 +389,9 @@ namespace cz.belletix.db
             for (int pos = 0; pos < reader.FieldCount; pos++)
             {
                 string name = reader.GetName(pos);
+                // A repeated name (a join selecting both tables' id) gets a number, id1, id2, ...
+                // as SqlDataAdapter.Fill names it, since a DataTable holds each name once.
+                for (int i = 1; dt.Columns.Contains(name); i++) name = reader.GetName(pos) + i;
                 var type = reader.GetFieldType(pos);
 
                 dt.Columns.Add(name, type);
